@@ -1,0 +1,13 @@
+namespace RALRIRO.SrvKernel.SrvCommand.Sending
+{
+    /// <summary>
+    /// Статус выполнения команды
+    /// </summary>
+    public enum ExecutionStatus
+    {
+        /// <summary>
+        /// OK is the first member and so the default value.
+        /// </summary>
+        OK, ERROR_DB, ERROR_DATA
+    }
+}
