@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using RALRIRO.A1;
-using RALRIRO.A1.Entity;
+using RALRIRO.Protocol.A1;
+using RALRIRO.Protocol.A1.Entity;
 using RALRIRO.SrvKernel.DataManagement;
 using RALRIRO.SrvKernel.Logging;
 using RALRIRO.SrvKernel.ErrorHandling;

@@ -1,7 +1,7 @@
 namespace RALRIRO.SrvKernel.A1Handler
 {
     using System;
-    using RALRIRO.A1.Entity;
+    using RALRIRO.Protocol.A1.Entity;
 
     /// <summary>
     /// Тип сообщения поступившего от клиента

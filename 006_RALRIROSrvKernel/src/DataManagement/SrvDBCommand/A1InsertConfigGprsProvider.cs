@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using RALRIRO.SrvKernel.SrvCommand.Sending;
 using MySql.Data.MySqlClient;
-using RALRIRO.A1.Entity;
+using RALRIRO.Protocol.A1.Entity;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {

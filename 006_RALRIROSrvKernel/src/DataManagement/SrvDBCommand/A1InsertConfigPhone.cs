@@ -1,5 +1,5 @@
 using System;
-using RALRIRO.A1.Entity;
+using RALRIRO.Protocol.A1.Entity;
 using RALRIRO.SrvKernel.DataManagement.SrvDBCommand;
 using RALRIRO.SrvKernel.ErrorHandling;
 
