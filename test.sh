@@ -18,8 +18,12 @@ if [ -z "${TDM_DB_HOST:-}" ]; then
   export TDM_DB_HOST=127.0.0.1 TDM_DB_PORT=$PORT TDM_DB_USER=tdm TDM_DB_PASSWORD=tdm
 fi
 export TDM_DB_NAME=${TDM_DB_NAME:-tdm_test}
-mariadb --no-defaults -h "$TDM_DB_HOST" -P "$TDM_DB_PORT" -u "$TDM_DB_USER" -p"$TDM_DB_PASSWORD" \
-  -e "DROP DATABASE IF EXISTS $TDM_DB_NAME; CREATE DATABASE $TDM_DB_NAME CHARACTER SET utf8mb4;"
-mariadb --no-defaults -h "$TDM_DB_HOST" -P "$TDM_DB_PORT" -u "$TDM_DB_USER" -p"$TDM_DB_PASSWORD" "$TDM_DB_NAME" < TDataMngr/schema.sql
+# One database for each test assembly that uses one (tests/Shared/TestDb.cs names them).
+for part in kerneldb datamngr service; do
+  DB=${TDM_DB_NAME}_$part
+  mariadb --no-defaults -h "$TDM_DB_HOST" -P "$TDM_DB_PORT" -u "$TDM_DB_USER" -p"$TDM_DB_PASSWORD" \
+    -e "DROP DATABASE IF EXISTS $DB; CREATE DATABASE $DB CHARACTER SET utf8mb4;"
+  mariadb --no-defaults -h "$TDM_DB_HOST" -P "$TDM_DB_PORT" -u "$TDM_DB_USER" -p"$TDM_DB_PASSWORD" "$DB" < TDataMngr/schema.sql
+done
 dotnet build TDataMngr.sln -nologo -v q
 dotnet test TDataMngr.sln --no-build -nologo "$@"

@@ -2,14 +2,21 @@ using System;
 using MySql.Data.MySqlClient;
 using RALRIRO.SrvKernel;
 
+// The tests of one assembly share its database, so they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RALRIRO.Tests
 {
     /// <summary>
     /// The test database that test.sh prepares (TDM_DB_* variables): points SrvSettings at it and
-    /// runs plain SQL for the tests' own setup and checks.
+    /// runs plain SQL for the tests' own setup and checks. Each test assembly has its own
+    /// database, TDM_DB_NAME + "_" + the assembly's short name (kerneldb, datamngr, service).
     /// </summary>
     public static class TestDb
     {
+        public static readonly string DatabaseName = Env("TDM_DB_NAME", "tdm_test") + "_" +
+            typeof(TestDb).Assembly.GetName().Name.Replace(".Tests", "").ToLowerInvariant();
+
         public static string Env(string name, string fallback)
         {
             string v = Environment.GetEnvironmentVariable(name);
@@ -24,7 +31,7 @@ namespace RALRIRO.Tests
                 {
                     Server = Env("TDM_DB_HOST", "127.0.0.1"),
                     Port = Convert.ToUInt32(Env("TDM_DB_PORT", "3306")),
-                    Database = Env("TDM_DB_NAME", "tdm_test"),
+                    Database = DatabaseName,
                     UserID = Env("TDM_DB_USER", "tdm"),
                     Password = Env("TDM_DB_PASSWORD", "tdm"),
                     AllowUserVariables = true
@@ -37,7 +44,7 @@ namespace RALRIRO.Tests
         {
             SrvSettings.DataBaseHost = Env("TDM_DB_HOST", "127.0.0.1");
             SrvSettings.DataBasePort = Env("TDM_DB_PORT", "3306");
-            SrvSettings.DataBaseName = Env("TDM_DB_NAME", "tdm_test");
+            SrvSettings.DataBaseName = DatabaseName;
             SrvSettings.DataBaseUser = Env("TDM_DB_USER", "tdm");
             SrvSettings.DataBasePassword = Env("TDM_DB_PASSWORD", "tdm");
             SrvSettings.DataBaseAdditionalOptions = "";
