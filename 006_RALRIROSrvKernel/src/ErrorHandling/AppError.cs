@@ -8,7 +8,8 @@ namespace RALRIRO.SrvKernel.ErrorHandling
         /// <summary>
         /// Severity given to a server error message.
         /// </summary>
-        ERROR, WARNING
+        ERROR, WARNING,
+        Warning = WARNING, MildError
     }
 
     /// <summary>

@@ -123,6 +123,7 @@ namespace RALRIRO.SrvKernel.ErrorHandling
 
             switch (level)
             {
+                case ErrorLevel.MildError:
                 case ErrorLevel.ERROR:
                     errorMessage = String.Format(
                         ERROR_MESSAGE,

@@ -1,5 +1,6 @@
 using RALRIRO.SrvKernel.SrvCommand.Sending;
 using TransitServisLib;
+using RALRIRO.Sockets.Connection;
 
 namespace RALRIRO.SrvKernel.SrvCommand
 {

@@ -205,7 +205,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 		{
 			// Не дадим SCMointor-у "прибить" нашу Службу 
 			// раньше, чем запустится все:
-			RequestAdditionalTime(ADDITIONAL_TIME);
+			try { RequestAdditionalTime(ADDITIONAL_TIME); } catch (NotImplementedException) { } // Mono does not implement it
 
 			// Subscribed before anything else can fail, so exceptions on other threads are also
 			// reported through ShowException.
@@ -280,7 +280,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 		{
 			// Не позволим SCMonitor-у "прибить" нашу
 			// Службу раньше, чем мы все завершим:
-			RequestAdditionalTime(ADDITIONAL_TIME);
+			try { RequestAdditionalTime(ADDITIONAL_TIME); } catch (NotImplementedException) { } // Mono does not implement it
 
 			// The controller stops before the channel closes, so IPC clients stay reachable while
 			// shutdown runs.

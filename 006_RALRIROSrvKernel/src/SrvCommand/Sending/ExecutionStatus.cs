@@ -8,6 +8,7 @@ namespace RALRIRO.SrvKernel.SrvCommand.Sending
         /// <summary>
         /// OK is the first member and so the default value.
         /// </summary>
-        OK, ERROR_DB, ERROR_DATA
+        OK, ERROR_DB, ERROR_DATA,
+        Successful = OK, Error = ERROR_DB, NoData = ERROR_DATA
     }
 }

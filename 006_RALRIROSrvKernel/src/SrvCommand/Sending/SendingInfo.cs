@@ -1,6 +1,7 @@
 namespace RALRIRO.SrvKernel.SrvCommand.Sending
 {
 	using TransitServisLib;
+	using RALRIRO.Sockets.Connection;
 
 	/// <summary>
 	/// Данные для формирования BEGIN сообщения

@@ -64,6 +64,9 @@ namespace RALRIRO.SrvKernel.SrvSystem.Messages
         /// Установить соединения с транспортным сервисом.
         /// Сообщение идет в обратную сторону - от транспортного сервиса.
         /// </summary>
-        CONNECT
+        CONNECT,
+        HandleIncomTransportPacket,
+        EstablishSrvConnection,
+        ConnectionIsOk
     }
 }
