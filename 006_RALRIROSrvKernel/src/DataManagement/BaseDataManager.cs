@@ -7,7 +7,7 @@ using RALRIRO.SrvKernel.ErrorHandling;
 using TransitServisLib;
 using MySql.Data.MySqlClient;
 using System.Threading;
-using RALRIRO.SrvKernel.SrvCommand.NavigationBlock;
+// using RALRIRO.SrvKernel.SrvCommand.NavigationBlock;
 using RALRIRO.SrvKernel.SrvCommand.Sending;
 using RALRIRO.Protocol.A1.Entity;
 using RALRIRO.Protocol.A1;
@@ -16,7 +16,7 @@ using RALRIRO.SrvKernel.DataManagement.Cache;
 using RALRIRO.SrvKernel.DataManagement.SrvDBCommand;
 using RALRIRO.SrvKernel.Logging;
 using System.Timers;
-using RALRIRO.SrvKernel.SourcePacket;
+// using RALRIRO.SrvKernel.SourcePacket;
 
 namespace RALRIRO.SrvKernel.DataManagement
 {
@@ -36,6 +36,7 @@ namespace RALRIRO.SrvKernel.DataManagement
         private System.Timers.Timer timerFlushData;
         private CacheDataGps bufferDatagGPS;
         protected ICommandPool commandPool;
+        protected ICommandCache _commandCache;
         protected volatile string connectionString;
         /// <summary>
         /// Written by PossibleToСonnect and read without a lock by the flush path; it stays false
@@ -120,6 +121,7 @@ namespace RALRIRO.SrvKernel.DataManagement
         {
             commandPool = CommandPool.Instance;
             commandPool.Init(this.ConnectionString);
+            _commandCache = new CommandCache(new SrvDBCommand.Factory.DbCommandFactory(this.ConnectionString));
         }
         #endregion
 
@@ -1376,7 +1378,7 @@ namespace RALRIRO.SrvKernel.DataManagement
 
                             // The message time is the current local time converted with
                             // Util.ToUnixTime.
-                            cmd.Init(Util.ToUnixTime(DateTime.Now), commandId, sourceId, "",
+                            cmd.Init(RALRIRO.Protocol.A1.Util.ToUnixTime(DateTime.Now), commandId, sourceId, "",
                                      mobitelId, messageCounter);
                             result = cmd.Execute();
                             if (result == ExecutionStatus.OK)

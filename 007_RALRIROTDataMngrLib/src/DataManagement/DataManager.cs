@@ -143,7 +143,7 @@ namespace RALRIRO.TDataMngrLib.DataManagement
                     List<MobitelCfg> mobitelCfgList = new List<MobitelCfg>();
                     MobitelCfg mobitelCfg;
                     //
-                    using (MySqlDataReader reader = dbCommand.ExecuteReader(ref execStatus))
+                    using (MySqlDataReader reader = dbCommand.ExecuteReader(out execStatus))
                     {
                         if (execStatus == ExecutionStatus.OK && reader != null)
                         {
@@ -201,7 +201,7 @@ namespace RALRIRO.TDataMngrLib.DataManagement
                 //
                 try
                 {
-                    using (MySqlDataReader reader = dbCommand.ExecuteReader(ref execStatus))
+                    using (MySqlDataReader reader = dbCommand.ExecuteReader(out execStatus))
                     {
                         //
                         if (execStatus == ExecutionStatus.OK && reader != null)
@@ -277,7 +277,7 @@ namespace RALRIRO.TDataMngrLib.DataManagement
                 try
                 {                    
                     //
-                    using (MySqlDataReader reader = dbCommand.ExecuteReader(ref execStatus))
+                    using (MySqlDataReader reader = dbCommand.ExecuteReader(out execStatus))
                     {
                         if (execStatus == ExecutionStatus.OK && reader != null)
                         {

@@ -76,7 +76,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 
             GprsProviderConfig config = ((GprsProviderConfig)(initObjects[2]));
             MyDbCommand.Parameters["?Domain"].Value = config.Domain;
-            MyDbCommand.Parameters["?InitString"].Value = config.Message;      
+            MyDbCommand.Parameters["?InitString"].Value = config.InitString;      
         }
 
         /// <summary>
