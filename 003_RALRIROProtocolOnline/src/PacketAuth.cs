@@ -94,7 +94,7 @@ namespace RALRIRO.Protocol.Online
             {
                 int pack_len = BitConverter.ToInt32(incomPack, ATR_LENGTH + header_pos);
                 // проверка полноты полученного пакета
-                if (pack_len <= incomPack.Length)
+                if (header_pos + pack_len <= incomPack.Length)
                 {
                     int pos = 0;
                     pos = this.FindBytes(incomPack, NUL_SIMB, ATR_LENGTH * 2 + header_pos);

@@ -153,7 +153,7 @@ namespace RALRIRO.Protocol.Online
             {
                 int pack_len = BitConverter.ToInt32(incomPack, ATR_LENGTH + header_pos);
                 // проверка неполного приема пакета
-                if (pack_len <= incomPack.Length)
+                if (header_pos + pack_len <= incomPack.Length)
                 {
                     this.MessageID = BitConverter.ToInt32(incomPack, ATR_LENGTH * 2 + header_pos);
 
