@@ -3,7 +3,6 @@ using System;
 using RALRIRO.Protocol.Online;
 using RALRIRO.Proxy.Client;
 using RALRIRO.Proxy.Exceptions;
-using RALRIRO.Proxy.ProtocolsType;
 using RALRIRO.SrvKernel;
 using RALRIRO.SrvKernel.Communication;
 using RALRIRO.SrvKernel.ErrorHandling;

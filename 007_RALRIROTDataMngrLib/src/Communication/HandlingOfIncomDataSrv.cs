@@ -8,15 +8,12 @@ using System.Runtime.CompilerServices;
 using RALRIRO.SrvKernel.Logging;
 using RALRIRO.Sockets;
 using TransitServisLib;
-using RALRIRO.Sockets.Confirme;
 using RALRIRO.Sockets.Connection;
-using RALRIRO.Sockets.Server;
 using RALRIRO.Sockets.Clnt;
 
 using RALRIRO.Protocol.Online;
 using RemoteInteractionLib;
 using RALRIRO.Proxy.Client;
-using RALRIRO.Proxy.Client.Packets;
 using RALRIRO.Proxy;
 
 namespace RALRIRO.TDataMngrLib.Communication

@@ -1,0 +1,89 @@
+using System;
+
+using RALRIRO.SrvKernel.SrvSystem.Messages;
+using RALRIRO.SrvKernel.Logging;
+using RALRIRO.SrvKernel.A1Handler;
+using RALRIRO.SrvKernel.SrvCommand.Sending;
+using RALRIRO.TDataMngrLib.Communication;
+using RALRIRO.TDataMngrLib.DataManagement;
+using RALRIRO.Protocol.Online;
+
+namespace RALRIRO.TDataMngrLib.State
+{
+    /// <summary>
+    /// Состояние "Отправка команд телетрекам": новые исходящие сообщения из базы данных кодируются
+    /// в A1, сохраняются как отправленные и уходят через сервер; ответы телетреков сохраняет MsgHandler.
+    /// </summary>
+    internal class StateSendCommands : AbstractCtrlState
+    {
+        //ссылка на обеспечивающий менеджер данных
+        private DataManager dataManager;
+        //обработчик сообщений A1
+        private MsgHandler msgHandler;
+
+        public StateSendCommands(IMsgDispatcher iMsgDispatcher, ITCommunicator communicator, DataManager dataManager, MsgHandler msgHandler)
+            : base(iMsgDispatcher, communicator)
+        {
+            this.dataManager = dataManager;
+            this.msgHandler = msgHandler;
+        }
+
+        protected override TControllerState GetStateName()
+        {
+            return TControllerState.SendCommands;
+        }
+
+        protected override void InnerRun()
+        {
+            int count = dataManager.GetNewMessageCount();
+            if (count == 0) return;
+            Logger.Write(string.Format("Новых сообщений для телетреков: {0}", count));
+            //цикл по телетрекам, которым есть сообщения
+            foreach (int mobitelId in dataManager.GetMobitelsInNewMessages())
+            {
+                string devIdShort;
+                if (!dataManager.TryGetDevIdShort(mobitelId, out devIdShort)) continue;
+
+                foreach (OutgoingMsg msg in msgHandler.GetOutgoingA1Messages(mobitelId, devIdShort))
+                {
+                    if (shouldStop) return;
+                    if (dataManager.SaveOutMessage(msg.MessageId, msg.Message.Message) != ExecutionStatus.OK) continue;
+
+                    answerReceived = false;
+                    communicator.SendCommand(devIdShort, msg.MessageId, msg.Message.Source);
+                    //ждем подтверждения сервера
+                    waitEvent.WaitOne(TSettings.SrvAnswerTimeout, false);
+                    if (!answerReceived)
+                    {
+                        WriteTimeoutError();
+                        return;
+                    }
+                    dataManager.FixRepeatedMessages(mobitelId, (int)msg.Message.CommandID, msg.Message.MessageID);
+                }
+            }
+        }
+
+        public override void HandleCommand(object parameters)
+        {
+            HandleCmdParamObject param = (HandleCmdParamObject)parameters;
+            PacketAckExSr ack = param.Packet as PacketAckExSr;
+            PacketAnswCommand answer = param.Packet as PacketAnswCommand;
+
+            if (ack != null && ack.MessageID_In == communicator.LastSentCommand.PacketID)
+            {
+                srvResponseCode = ack.ConState;
+                srvMessageID = ack.MessageID;
+                answerReceived = true;
+                waitEvent.Set();
+            }
+            else if (answer != null)
+            {
+                msgHandler.HandleIncomingMessage(answer.ComText, answer.Answer_code, answer.ID_CommandCl);
+            }
+            else
+            {
+                WriteErrorCommand(param.Packet.GetType().Name);
+            }
+        }
+    }
+}

@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
+using RALRIRO.Protocol.A1;
+using RALRIRO.Protocol.A1.Entity;
+using RALRIRO.Proxy;
+using RALRIRO.SrvKernel;
+using RALRIRO.SrvKernel.SrvSystem.Messages;
+using RALRIRO.TDataMngrLib;
+using RemoteInteractionLib;
+using Xunit;
+
+namespace RALRIRO.Tests
+{
+    /// <summary>
+    /// The data manager's jobs through its main controller against the stand-in Online server and
+    /// the test database, and the service itself under mono-service.
+    /// </summary>
+    public class ServiceTests
+    {
+        private static Dictionary<string, string> Tracker(string lines)
+        {
+            return new Dictionary<string, string> { { "T001", lines } };
+        }
+
+        private static string Records(string kind, params int[] ids)
+        {
+            return string.Concat(ids.Select(id => kind + " " + id + " " + Rig.Record(id) + "\n"));
+        }
+
+        private static StatisticsReader IpcReader(string channel)
+        {
+            if (ChannelServices.RegisteredChannels.All(c => !(c is IpcClientChannel)))
+                ChannelServices.RegisterChannel(new IpcClientChannel(), false);
+            return (StatisticsReader)Activator.GetObject(typeof(StatisticsReader), "ipc://" + channel + "/" + ChanelInteraction.ObjectUri);
+        }
+
+        [Fact]
+        public void Job1_ServiceUnderMonoServiceStartsReportsMissingKeyAndStops()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "tdm-svc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+                if (f.EndsWith(".dll") || Path.GetFileName(f).StartsWith("TDataMngr.exe"))
+                    File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            string name = "TDataMngrTest" + Rig.FreePort();
+            File.WriteAllText(Path.Combine(dir, "Settings.ini"), string.Format(
+                "DataBaseHost = {0}\nDataBasePort = {1}\nDataBaseName = {2}\nDataBaseUser = {3}\nDataBasePassword = {4}\nServiceName = {5}\nSrvAnswerTimeout = 2000\n",
+                TestDb.Env("TDM_DB_HOST", "127.0.0.1"), TestDb.Env("TDM_DB_PORT", "3306"), TestDb.DatabaseName,
+                TestDb.Env("TDM_DB_USER", "tdm"), TestDb.Env("TDM_DB_PASSWORD", "tdm"), name));
+            var psi = new ProcessStartInfo("mono-service", "--no-daemon -l:" + Path.Combine(dir, "lock") + " TDataMngr.exe")
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            Func<string> log = () => Directory.Exists(Path.Combine(dir, "Log"))
+                ? string.Concat(Directory.GetFiles(Path.Combine(dir, "Log")).Select(File.ReadAllText)) : "";
+            using (Process p = Process.Start(psi))
+            {
+                Rig.Until(() => log().Contains("Ключ не найден"), "the key search in the log");
+                Assert.Contains("Служба TDataMngr(" + name + ") запускается", log());
+                Assert.Equal(0, IpcReader(name).ConnectionCount);
+                Process.Start("kill", "-TERM " + p.Id).WaitForExit();
+                Assert.True(p.WaitForExit(20000), "mono-service did not end");
+            }
+            Assert.Contains("Служба TDataMngr(" + name + ") остановлена", log());
+            Assert.DoesNotContain("Критическая ошибка", log());
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void Job2_DatabaseDownIsRetriedThenCycleStartsAndLostServerIsWatchedAgain()
+        {
+            using (var db = new Relay(Convert.ToInt32(TestDb.Env("TDM_DB_PORT", "3306"))))
+            using (var rig = new Rig(Tracker(Records("record", 1)), beforeStart: () => { db.Up = false; SrvSettings.DataBasePort = db.Port.ToString(); }))
+            {
+                Rig.Until(() => rig.Log.Contains("TDM_4"), "TDM_4");
+                Assert.Equal(1, rig.Count(MessageType.STARTED));
+                Assert.DoesNotContain("PacketAuth", rig.ServerLog);
+                db.Up = true;
+                // The observer tries again after its 30 s pause.
+                Rig.Until(() => Rig.Count("DataGps", "SrvPacketID = 1") == 1, "the cycle after the database came up", 40000);
+                Assert.Contains("Порт: " + rig.Port, rig.Log);
+                // A lost server: the connections are watched again.
+                rig.Server.Stop();
+                Rig.Until(() => rig.Log.Contains("TDM_5"), "the server lost and watched again");
+            }
+        }
+
+        [Fact]
+        public void Job3_ConnectsThroughHttpConnectProxy()
+        {
+            using (var proxy = new Relay(0))
+            using (var rig = new Rig(Tracker(Records("record", 1)), beforeStart: () =>
+            {
+                TSettings.ProxyEnabled = true;
+                TSettings.ProxyProtocolType = ProxyType.Http;
+                TSettings.ProxyHost = "127.0.0.1";
+                TSettings.ProxyPort = proxy.Port;
+                TSettings.ProxyAnswerTimeout = 5;
+            }))
+            {
+                Rig.Until(() => Rig.Count("DataGps", "SrvPacketID = 1") == 1, "data through the proxy");
+                Assert.Equal("CONNECT 127.0.0.1:" + rig.Port + " HTTP/1.0", proxy.Requests.Single());
+            }
+        }
+
+        [Fact]
+        public void Job4_AuthenticationPassedGivesLastPacketIdRefusedIsReportedAndRetried()
+        {
+            using (var rig = new Rig(Tracker(Records("record", 1, 2, 3))))
+                Rig.Until(() => rig.Log.Contains("Аутентификация завершена. Номер последнего пакета на сервере 3"), "authentication");
+            using (var rig = new Rig(Tracker(""), dbPassword: "wrong"))
+            {
+                Rig.Until(() => rig.ServerLog.Split('\n').Count(l => l.Contains("wrong credentials")) >= 2, "a second attempt");
+                Assert.Contains("TDM_3", rig.Log);
+                Assert.DoesNotContain("Аутентификация завершена", rig.Log);
+            }
+        }
+
+        [Fact]
+        public void Job5_MissedPacketsAreFetchedAndStored()
+        {
+            using (var rig = new Rig(Tracker(Records("record", 1, 2, 3))))
+            {
+                Rig.Until(() => Rig.Count("DataGps") == 3, "three records in DataGps");
+                Assert.Contains("PacketSendQuery", rig.ServerLog);
+                Assert.Contains("tracker T001, packets 0..3", rig.ServerLog);
+                Assert.Equal(3L, TestDb.Scalar("SELECT LastPacketID FROM DataGpsLastPacket WHERE Mobitel_ID = 7"));
+                Assert.Equal(1, Rig.Count("DataGps", "Mobitel_ID = 7 AND SrvPacketID = 2 AND LogID = 2 AND UnixTime = 1600000002 AND Speed = 40 AND Valid = 1"));
+            }
+        }
+
+        [Fact]
+        public void Job6_LostRangeIsQueriedStoredAndRemoved()
+        {
+            using (var rig = new Rig(Tracker(Records("record", 1, 2, 3, 4, 5, 6)), beforeStart: () =>
+            {
+                TestDb.Exec("INSERT INTO DataGpsLastPacket (Mobitel_ID, LastPacketID) VALUES (7, 6)");
+                TestDb.Exec("INSERT INTO DataGpsLost (Mobitel_ID, Begin_SrvPacketID, End_SrvPacketID) VALUES (7, 2, 5)");
+            }))
+            {
+                Rig.Until(() => Rig.Count("DataGpsLost") == 0, "the lost range removed");
+                Assert.Contains("tracker T001, packets 2..5", rig.ServerLog);
+                Assert.Equal("2,3,4,5", TestDb.Scalar("SELECT GROUP_CONCAT(SrvPacketID ORDER BY SrvPacketID) FROM DataGps WHERE Mobitel_ID = 7"));
+                Assert.DoesNotContain("packets 0..", rig.ServerLog);
+            }
+        }
+
+        /// <summary>The frame as the tracker answers it: same payload, answer code, new CRC.</summary>
+        private static byte[] AsAnswer(byte[] frame, byte code)
+        {
+            byte[] answer = (byte[])frame.Clone();
+            byte[] level1 = new byte[144];
+            Array.Copy(answer, 16, level1, 0, 144);
+            byte[] level3 = Level1Converter.Decode6BitTo8(level1.Skip(8).ToArray());
+            level3[0] = code;
+            Array.Copy(Level1Converter.Encode8BitTo6(level3), 0, level1, 8, 136);
+            level1[7] = Level1Converter.ValueToSymbol(Util.CalculateLevel1CRC(level1, 0, 136));
+            Array.Copy(level1, 0, answer, 16, 144);
+            return answer;
+        }
+
+        [Fact]
+        public void Job7_CommandIsSentRecordedAndItsAnswerSaved()
+        {
+            var config = new SmsAddrConfig { ShortID = "T001", MessageID = 5, DsptEmailSMS = "sms@d.ru", DsptEmailGprs = "g@d.ru",
+                                             SmsCentre = "+7900111", SmsDspt = "+7900222", SmsEmailGate = "+7900333" };
+            Encoder.EncodeSmsAddrConfigSet(config);
+            string answer = BitConverter.ToString(AsAnswer(config.Source, 41)).Replace("-", "");
+            int sent = 0;
+            using (var rig = new Rig(Tracker("answer " + answer + "\n"), beforeStart: () => sent = Convert.ToInt32(TestDb.Scalar(
+                "INSERT INTO Messages (Mobitel_ID, Command_ID, MessageCounter, Direction) VALUES (7, 31, 5, 1); SELECT LAST_INSERT_ID()"))))
+            {
+                Rig.Until(() => Rig.Count("ConfigSms") == 1, "the answer saved");
+                Assert.Contains("PacketSendCommand", rig.ServerLog);
+                Assert.Equal("01100", TestDb.Scalar("SELECT CONCAT(isNew, isSend, isDelivered, isErrorCfg, isErrorDelivered) FROM Messages WHERE Message_ID = ?p0", sent));
+                Assert.Equal(1, Rig.Count("Sources s JOIN Messages m ON m.Source_ID = s.Source_ID", "m.Message_ID = " + sent + " AND LENGTH(s.SourceText) > 0"));
+                Assert.Equal(1, Rig.Count("Messages", "Direction = 0 AND Mobitel_ID = 7 AND Command_ID = 41 AND MessageCounter = 5"));
+                Assert.Equal("sms@d.ru +7900333", TestDb.Scalar("SELECT CONCAT_WS(' ', DsptEmailSMS, SmsEmailGate) FROM ConfigSms"));
+                Assert.Equal(1, rig.ServerLog.Split('\n').Count(l => l.Contains("<- PacketSendCommand")));
+            }
+        }
+
+        [Fact]
+        public void Job8_OnlineRecordsAreStoredAndAcknowledged()
+        {
+            var trackers = Tracker(Records("online", 7, 8));
+            trackers.Add("T999", Records("online", 5));
+            using (var rig = new Rig(trackers, beforeStart: () => TestDb.Exec("INSERT INTO DataGpsLastPacket (Mobitel_ID, LastPacketID) VALUES (7, 8)")))
+            {
+                Rig.Until(() => rig.ServerLog.Contains("(online records of tracker T001)"), "the acknowledgement");
+                Assert.Equal("7,8", TestDb.Scalar("SELECT GROUP_CONCAT(SrvPacketID ORDER BY SrvPacketID) FROM DataGps"));
+                Assert.Contains("TDM_8", rig.Log);
+                Assert.Contains("(идентификатор T999)", rig.Log);
+                Assert.DoesNotContain("PacketSendQuery", rig.ServerLog);
+            }
+        }
+
+        [Fact]
+        public void Job9_ErrorOverflowMakesTheServiceRestartTheController()
+        {
+            using (var rig = new Rig(Tracker(Records("record", 1)), dbPassword: "wrong"))
+            {
+                // Every refused login is an error; their overflow is reported to the service.
+                Rig.Until(() => rig.Count(MessageType.ERROR_OVERFLOW) > 0, "ERROR_OVERFLOW", 30000);
+                Assert.Equal(ServiceState.Operate, rig.Controller.State);
+                Assert.Contains("Srv_22", rig.Log);
+                // What the service then does: stop the controller and start a new one.
+                TestDb.Exec("UPDATE ServiceInit SET A4 = 'pw'");
+                rig.Controller.Post(new MessageSpec { msgType = MessageType.CMD_STOP });
+                Rig.Until(() => rig.Count(MessageType.STOPPED) == 1, "STOPPED");
+                rig.Controller = Rig.Start(rig);
+                Rig.Until(() => Rig.Count("DataGps") == 1, "the new controller at work");
+                Assert.Equal(2, rig.Count(MessageType.STARTED));
+            }
+        }
+
+        [Fact]
+        public void Job10_StatisticsAreReadOverIpcWhileItRuns()
+        {
+            string name = "TDataMngrStat" + Rig.FreePort();
+            ChanelInteraction.OpenServerChanel(name);
+            try
+            {
+                StatisticsReader reader = IpcReader(name);
+                int connections = reader.ConnectionCount;
+                using (var rig = new Rig(Tracker(Records("record", 1, 2))))
+                {
+                    Rig.Until(() => Rig.Count("DataGps") == 2, "the records stored");
+                    Assert.Equal(connections + 1, reader.ConnectionCount);
+                    Assert.True(reader.SizeOfIncomTraffic > 0);
+                    Assert.Contains(reader.GetLettInfo(), i => i.Login == "T001" && i.Kind == "Дозапрос" && i.Count >= 2);
+                }
+            }
+            finally
+            {
+                ChanelInteraction.CloseServerChanel(name);
+            }
+        }
+    }
+}
