@@ -1,7 +1,4 @@
-using System;
-using System.Data;
 using MySql.Data.MySqlClient;
-using RALRIRO.SrvKernel.ErrorHandling;
 using RALRIRO.SrvKernel.SrvCommand.Sending;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
@@ -9,7 +6,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
     /// <summary>
     /// Вставляет в Messages запись о сообщении, пришедшем от телетрека (Direction = 0).
     /// </summary>
-    internal class A1InsertMessages : SrvDbCommand
+    internal class A1InsertMessages : A1DbCommand
     {
         private const string QUERY =
               "INSERT INTO Messages (Time, Command_ID, Source_ID, Address, Mobitel_ID, MessageCounter, isNew, Direction) "
@@ -25,16 +22,11 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         }
 
         public A1InsertMessages(string connectionString)
-            : base(connectionString)
+            : base(connectionString, QUERY)
         {
-            MyDbCommand.CommandType = CommandType.Text;
-            MyDbCommand.CommandText = QUERY;
-            MyDbCommand.Parameters.Add(new MySqlParameter("?Time", MySqlDbType.Int32));
-            MyDbCommand.Parameters.Add(new MySqlParameter("?CommandId", MySqlDbType.Int32));
-            MyDbCommand.Parameters.Add(new MySqlParameter("?SourceId", MySqlDbType.Int32));
-            MyDbCommand.Parameters.Add(new MySqlParameter("?Address", MySqlDbType.String));
-            MyDbCommand.Parameters.Add(new MySqlParameter("?MobitelId", MySqlDbType.Int32));
-            MyDbCommand.Parameters.Add(new MySqlParameter("?MessageCounter", MySqlDbType.Int32));
+            AddParameters(MySqlDbType.Int32, "?Time", "?CommandId", "?SourceId");
+            AddParameters(MySqlDbType.String, "?Address");
+            AddParameters(MySqlDbType.Int32, "?MobitelId", "?MessageCounter");
         }
 
         /// <summary>
@@ -43,16 +35,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         /// <param name="initObjects">Item[0] - unix time  Item[1] - CommandId  Item[2] - SourceId  Item[3] - address  Item[4] - MobitelId  Item[5] - MessageCounter</param>
         public override void Init(params object[] initObjects)
         {
-            if (initObjects == null)
-            {
-                throw new ArgumentNullException("object[] initObjects",
-                    string.Format(AppError.ARGUMENT_NULL, "Init", "A1InsertMessages", "object[] initObjects"));
-            }
-            if (initObjects.Length != 6)
-            {
-                throw new ArgumentException(string.Format(AppError.DB_WRONG_INIT_PARAMS_LENGTH,
-                    "A1InsertMessages", initObjects.Length, 6), "object[] initObjects");
-            }
+            CheckInit(initObjects, 6);
 
             MyDbCommand.Parameters["?Time"].Value = (int)initObjects[0];
             MyDbCommand.Parameters["?CommandId"].Value = (int)initObjects[1];
@@ -64,11 +47,9 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 
         protected override ExecutionStatus InternalExecute()
         {
-            MyDbCommand.Connection = Connection;
-            Connection.Open();
-            MyDbCommand.ExecuteNonQuery();
+            ExecutionStatus status = ExecuteNonQueryOpened();
             newMessageId = (int)MyDbCommand.LastInsertedId;
-            return ExecutionStatus.OK;
+            return status;
         }
     }
 }

@@ -1,14 +1,11 @@
-using System;
-using System.Data;
 using MySql.Data.MySqlClient;
-using RALRIRO.SrvKernel.ErrorHandling;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
     /// <summary>
     /// Выборка телефонных номеров, заданных для сообщения: ConfigTel со ссылками на Telnumbers (нет номера - пустая строка).
     /// </summary>
-    internal class A1SelectConfigPhone : SrvDbCommand
+    internal class A1SelectConfigPhone : A1OneIntParamDbCommand
     {
         private const string QUERY =
               "SELECT COALESCE(tSos.TelNumber, '') AS NumberSOS, "
@@ -28,38 +25,13 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
             + "WHERE c.Message_ID = ?MessageId LIMIT 1";
 
         public A1SelectConfigPhone(string connectionString)
-            : base(connectionString)
+            : base(connectionString, QUERY, "?MessageId")
         {
-            MyDbCommand.CommandType = CommandType.Text;
-            MyDbCommand.CommandText = QUERY;
-            MyDbCommand.Parameters.Add(new MySqlParameter("?MessageId", MySqlDbType.Int32));
-        }
-
-        /// <summary>
-        /// Метод инициализирует параметры запроса
-        /// </summary>
-        /// <param name="initObjects">Item[0] - MessageId</param>
-        public override void Init(params object[] initObjects)
-        {
-            if (initObjects == null)
-            {
-                throw new ArgumentNullException("object[] initObjects",
-                    string.Format(AppError.ARGUMENT_NULL, "Init", "A1SelectConfigPhone", "object[] initObjects"));
-            }
-            if (initObjects.Length != 1)
-            {
-                throw new ArgumentException(string.Format(AppError.DB_WRONG_INIT_PARAMS_LENGTH,
-                    "A1SelectConfigPhone", initObjects.Length, 1), "object[] initObjects");
-            }
-
-            MyDbCommand.Parameters["?MessageId"].Value = (int)initObjects[0];
         }
 
         protected override MySqlDataReader InternalExecuteReader()
         {
-            MyDbCommand.Connection = Connection;
-            Connection.Open();
-            return MyDbCommand.ExecuteReader();
+            return ExecuteReaderOpened();
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Data;
 using MySql.Data.MySqlClient;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
@@ -7,7 +5,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
     /// <summary>
     /// Выборка телетреков, для которых в Messages есть новые исходящие сообщения (отбор как в A1SelectNewMessageCount).
     /// </summary>
-    internal class A1SelectMobitelsInNewMessages : SrvDbCommand
+    internal class A1SelectMobitelsInNewMessages : A1DbCommand
     {
         private const string QUERY =
               "SELECT DISTINCT m.Mobitel_ID AS MobitelId "
@@ -24,17 +22,13 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
             + " (c.devIdShort IS NOT NULL) AND (c.devIdShort <> _cp1251'')";
 
         public A1SelectMobitelsInNewMessages(string connectionString)
-            : base(connectionString)
+            : base(connectionString, QUERY)
         {
-            MyDbCommand.CommandType = CommandType.Text;
-            MyDbCommand.CommandText = QUERY;
         }
 
         protected override MySqlDataReader InternalExecuteReader()
         {
-            MyDbCommand.Connection = Connection;
-            Connection.Open();
-            return MyDbCommand.ExecuteReader();
+            return ExecuteReaderOpened();
         }
     }
 }

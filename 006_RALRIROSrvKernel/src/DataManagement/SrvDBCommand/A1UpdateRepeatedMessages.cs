@@ -1,7 +1,4 @@
-using System;
-using System.Data;
 using MySql.Data.MySqlClient;
-using RALRIRO.SrvKernel.ErrorHandling;
 using RALRIRO.SrvKernel.SrvCommand.Sending;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
@@ -9,7 +6,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
     /// <summary>
     /// Выводит из обращения более ранние новые повторы той же команды телетрека (с меньшим MessageCounter).
     /// </summary>
-    internal class A1UpdateRepeatedMessages : SrvDbCommand
+    internal class A1UpdateRepeatedMessages : A1DbCommand
     {
         private const string QUERY =
               "UPDATE Messages SET isNew = 0 "
@@ -17,13 +14,9 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
             + "AND (MessageCounter < ?MessageCounter)";
 
         public A1UpdateRepeatedMessages(string connectionString)
-            : base(connectionString)
+            : base(connectionString, QUERY)
         {
-            MyDbCommand.CommandType = CommandType.Text;
-            MyDbCommand.CommandText = QUERY;
-            MyDbCommand.Parameters.Add(new MySqlParameter("?MobitelId", MySqlDbType.Int32));
-            MyDbCommand.Parameters.Add(new MySqlParameter("?CommandId", MySqlDbType.Int32));
-            MyDbCommand.Parameters.Add(new MySqlParameter("?MessageCounter", MySqlDbType.Int32));
+            AddParameters(MySqlDbType.Int32, "?MobitelId", "?CommandId", "?MessageCounter");
         }
 
         /// <summary>
@@ -32,16 +25,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         /// <param name="initObjects">Item[0] - MobitelId  Item[1] - CommandId  Item[2] - MessageCounter</param>
         public override void Init(params object[] initObjects)
         {
-            if (initObjects == null)
-            {
-                throw new ArgumentNullException("object[] initObjects",
-                    string.Format(AppError.ARGUMENT_NULL, "Init", "A1UpdateRepeatedMessages", "object[] initObjects"));
-            }
-            if (initObjects.Length != 3)
-            {
-                throw new ArgumentException(string.Format(AppError.DB_WRONG_INIT_PARAMS_LENGTH,
-                    "A1UpdateRepeatedMessages", initObjects.Length, 3), "object[] initObjects");
-            }
+            CheckInit(initObjects, 3);
 
             MyDbCommand.Parameters["?MobitelId"].Value = (int)initObjects[0];
             MyDbCommand.Parameters["?CommandId"].Value = (int)initObjects[1];
@@ -50,10 +34,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 
         protected override ExecutionStatus InternalExecute()
         {
-            MyDbCommand.Connection = Connection;
-            Connection.Open();
-            MyDbCommand.ExecuteNonQuery();
-            return ExecutionStatus.OK;
+            return ExecuteNonQueryOpened();
         }
     }
 }

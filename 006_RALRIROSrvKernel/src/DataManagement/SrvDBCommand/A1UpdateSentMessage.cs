@@ -1,7 +1,4 @@
-using System;
-using System.Data;
 using MySql.Data.MySqlClient;
-using RALRIRO.SrvKernel.ErrorHandling;
 using RALRIRO.SrvKernel.SrvCommand.Sending;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
@@ -9,18 +6,15 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
     /// <summary>
     /// Связывает отправленное сообщение с текстом отправки (Sources) и отмечает его отправленным: оно больше не новое.
     /// </summary>
-    internal class A1UpdateSentMessage : SrvDbCommand
+    internal class A1UpdateSentMessage : A1DbCommand
     {
         private const string QUERY =
               "UPDATE Messages SET Source_ID = ?SourceId, isSend = 1, isNew = 0 WHERE Message_ID = ?MessageId";
 
         public A1UpdateSentMessage(string connectionString)
-            : base(connectionString)
+            : base(connectionString, QUERY)
         {
-            MyDbCommand.CommandType = CommandType.Text;
-            MyDbCommand.CommandText = QUERY;
-            MyDbCommand.Parameters.Add(new MySqlParameter("?MessageId", MySqlDbType.Int32));
-            MyDbCommand.Parameters.Add(new MySqlParameter("?SourceId", MySqlDbType.Int32));
+            AddParameters(MySqlDbType.Int32, "?MessageId", "?SourceId");
         }
 
         /// <summary>
@@ -29,16 +23,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         /// <param name="initObjects">Item[0] - MessageId  Item[1] - SourceId</param>
         public override void Init(params object[] initObjects)
         {
-            if (initObjects == null)
-            {
-                throw new ArgumentNullException("object[] initObjects",
-                    string.Format(AppError.ARGUMENT_NULL, "Init", "A1UpdateSentMessage", "object[] initObjects"));
-            }
-            if (initObjects.Length != 2)
-            {
-                throw new ArgumentException(string.Format(AppError.DB_WRONG_INIT_PARAMS_LENGTH,
-                    "A1UpdateSentMessage", initObjects.Length, 2), "object[] initObjects");
-            }
+            CheckInit(initObjects, 2);
 
             MyDbCommand.Parameters["?MessageId"].Value = (int)initObjects[0];
             MyDbCommand.Parameters["?SourceId"].Value = (int)initObjects[1];
@@ -46,10 +31,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 
         protected override ExecutionStatus InternalExecute()
         {
-            MyDbCommand.Connection = Connection;
-            Connection.Open();
-            MyDbCommand.ExecuteNonQuery();
-            return ExecutionStatus.OK;
+            return ExecuteNonQueryOpened();
         }
     }
 }
