@@ -37,7 +37,7 @@ namespace RALRIRO.Tests
         }
 
         /// <summary>trackers: file name (tracker id) and its lines; dbPassword: the password in ServiceInit.</summary>
-        public Rig(Dictionary<string, string> trackers, string dbPassword = "pw", Action beforeStart = null)
+        public Rig(Dictionary<string, string> trackers, string dbPassword = "pw", Action beforeStart = null, bool start = true)
         {
             TestDb.UseTestDatabase();
             foreach (string t in new[] { "Messages", "Sources", "ConfigSms", "Mobitels", "InternalMobitelConfig", "ServiceInit", "DataGps", "DataGpsBuffer", "DataGpsLost", "DataGpsLastPacket" })
@@ -53,7 +53,7 @@ namespace RALRIRO.Tests
             if (beforeStart != null) beforeStart();
             logMark = ReadLog().Length;
             consoleMark = console.ToString().Length;
-            Controller = Start(this);
+            if (start) Controller = Start(this);
         }
 
         public static TMainController Start(IMsgDispatcher service)
@@ -130,8 +130,11 @@ namespace RALRIRO.Tests
         /// <summary>Stops the controller as the service does (CMD_STOP, waits for STOPPED) and the server.</summary>
         public void Dispose()
         {
-            Controller.Post(new MessageSpec { msgType = MessageType.CMD_STOP });
-            Until(() => Count(MessageType.STOPPED) > 0, "STOPPED");
+            if (Controller != null)
+            {
+                Controller.Post(new MessageSpec { msgType = MessageType.CMD_STOP });
+                Until(() => Count(MessageType.STOPPED) > 0, "STOPPED");
+            }
             Server.Stop();
             Directory.Delete(dataDir, true);
         }

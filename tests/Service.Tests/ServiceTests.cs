@@ -199,22 +199,32 @@ namespace RALRIRO.Tests
             }
         }
 
+        /// <summary>
+        /// The service with a controller that the test creates and starts, as the service does once
+        /// the key is found (the key itself is never found here).
+        /// </summary>
+        private sealed class ServiceBehindKey : TDataMngr.TDataMngrService
+        {
+            public IMainController Controller { get { return mainController; } }
+            public void StartController() { mainController = CreateMainController(); SendStartMessage(); }
+            public void StopController() { SendStopMessage(); }
+        }
+
         [Fact]
         public void Job9_ErrorOverflowMakesTheServiceRestartTheController()
         {
-            using (var rig = new Rig(Tracker(Records("record", 1)), dbPassword: "wrong"))
+            using (var rig = new Rig(Tracker(Records("record", 1)), dbPassword: "wrong", start: false))
             {
-                // Every refused login is an error; their overflow is reported to the service.
-                Rig.Until(() => rig.Count(MessageType.ERROR_OVERFLOW) > 0, "ERROR_OVERFLOW", 30000);
-                Assert.Equal(ServiceState.Operate, rig.Controller.State);
-                Assert.Contains("Srv_22", rig.Log);
-                // What the service then does: stop the controller and start a new one.
+                var service = new ServiceBehindKey();
+                service.StartController();
+                IMainController first = service.Controller;
+                // Every refused login is an error; their overflow makes the service restart the controller.
+                Rig.Until(() => rig.Log.Contains("Srv_22"), "the error overflow", 30000);
                 TestDb.Exec("UPDATE ServiceInit SET A4 = 'pw'");
-                rig.Controller.Post(new MessageSpec { msgType = MessageType.CMD_STOP });
-                Rig.Until(() => rig.Count(MessageType.STOPPED) == 1, "STOPPED");
-                rig.Controller = Rig.Start(rig);
+                Rig.Until(() => service.Controller != null && service.Controller != first, "a new controller", 10000);
                 Rig.Until(() => Rig.Count("DataGps") == 1, "the new controller at work");
-                Assert.Equal(2, rig.Count(MessageType.STARTED));
+                service.StopController();
+                Assert.Null(service.Controller);
             }
         }
 

@@ -102,7 +102,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 				
 				case MessageType.ERROR_OVERFLOW:
 					// Если счетчик ошибок переполнился, перезапускаем контроллер
-					HandleOverflowExceptionCount();
+					ThreadPool.QueueUserWorkItem(delegate { HandleOverflowExceptionCount(); }); // off this thread: STOPPED comes through it
 					break;
 
 				case MessageType.HL_FOUND:

@@ -20,6 +20,8 @@ namespace RALRIRO.TDataMngrLib.State
         private DataManager dataManager;
         //обработчик сообщений A1
         private MsgHandler msgHandler;
+        //номер пакета, который подтвердил сервер
+        private volatile int ackedPacketID = -1;
 
         public StateSendCommands(IMsgDispatcher iMsgDispatcher, ITCommunicator communicator, DataManager dataManager, MsgHandler msgHandler)
             : base(iMsgDispatcher, communicator)
@@ -49,11 +51,15 @@ namespace RALRIRO.TDataMngrLib.State
                     if (shouldStop) return;
                     if (dataManager.SaveOutMessage(msg.MessageId, msg.Message.Message) != ExecutionStatus.OK) continue;
 
-                    answerReceived = false;
+                    ackedPacketID = -1;
                     communicator.SendCommand(devIdShort, msg.MessageId, msg.Message.Source);
-                    //ждем подтверждения сервера
-                    waitEvent.WaitOne(TSettings.SrvAnswerTimeout, false);
-                    if (!answerReceived)
+                    //ждем подтверждения сервера; оно может прийти раньше, чем SendCommand
+                    //запомнит номер отправленного пакета
+                    int sentPacketID = communicator.LastSentCommand.PacketID;
+                    DateTime deadline = DateTime.Now.AddMilliseconds(TSettings.SrvAnswerTimeout);
+                    while (ackedPacketID != sentPacketID && !shouldStop
+                           && waitEvent.WaitOne(Math.Max(0, (int)(deadline - DateTime.Now).TotalMilliseconds), false)) { }
+                    if (ackedPacketID != sentPacketID)
                     {
                         WriteTimeoutError();
                         return;
@@ -69,11 +75,11 @@ namespace RALRIRO.TDataMngrLib.State
             PacketAckExSr ack = param.Packet as PacketAckExSr;
             PacketAnswCommand answer = param.Packet as PacketAnswCommand;
 
-            if (ack != null && ack.MessageID_In == communicator.LastSentCommand.PacketID)
+            if (ack != null)
             {
                 srvResponseCode = ack.ConState;
                 srvMessageID = ack.MessageID;
-                answerReceived = true;
+                ackedPacketID = ack.MessageID_In;
                 waitEvent.Set();
             }
             else if (answer != null)
