@@ -26,4 +26,13 @@ for part in kerneldb datamngr service; do
   mariadb --no-defaults -h "$TDM_DB_HOST" -P "$TDM_DB_PORT" -u "$TDM_DB_USER" -p"$TDM_DB_PASSWORD" "$DB" < TDataMngr/schema.sql
 done
 dotnet build TDataMngr.sln -nologo -v q
-dotnet test TDataMngr.sln --no-build -nologo "$@"
+OUT=$(mktemp)
+set +e
+dotnet test TDataMngr.sln --no-build -nologo "$@" 2>&1 | tee "$OUT"
+RC=${PIPESTATUS[0]}
+set -e
+# One closing line over all test assemblies.
+grep -E '^(Passed|Failed)!' "$OUT" | sed -E 's/.*Failed: *([0-9]+), Passed: *([0-9]+), Skipped: *([0-9]+).*/\1 \2 \3/' |
+  awk '{f+=$1; p+=$2; s+=$3} END {printf "%d passed, %d failed, %d skipped\n", p, f, s}'
+rm -f "$OUT"
+exit $RC
