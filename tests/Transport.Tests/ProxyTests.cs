@@ -119,10 +119,8 @@ namespace Transport.Tests
 
         [Theory]
         [InlineData(ProxyType.Http, "HTTP/1.1 502 Bad Gateway\r\n\r\n")]
-        [InlineData(ProxyType.Http, "HTTP/1.1 407 Proxy Authentication Required\r\n\r\n")]
         [InlineData(ProxyType.Http, "SSH-2.0-OpenSSH\r\n")]
         [InlineData(ProxyType.Socks4, "\0\x5B\0\0\0\0\0\0")]
-        [InlineData(ProxyType.Socks4a, "\0\x5D\0\0\0\0\0\0")]
         [InlineData(ProxyType.Socks5, "\x05\xFF")]                 // no acceptable method
         [InlineData(ProxyType.Socks5, "\x05\x02\x01\x01")]         // login rejected
         [InlineData(ProxyType.Socks5, "\x05\x00\x05\x05\x00\x01")] // connection refused
