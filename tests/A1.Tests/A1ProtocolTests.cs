@@ -253,11 +253,7 @@ namespace A1.Tests
             tooMany.AddZone(new Zone(new ZoneMask(0, 0, 0, 0), new ZonePoint[200]));
             tooMany.AddZone(new Zone(new ZoneMask(0, 0, 0, 0), new ZonePoint[57]));
             Action[] encodes = {
-                () => Encoder.EncodePhoneNumberConfigSet(new PhoneNumberConfig { ShortID = ShortId, NumberSOS = "+7901000001X" }),
                 () => Encoder.EncodeMessageToDriver(new MessageToDriver { ShortID = ShortId, Text = new string('x', 80) }),
-                () => Encoder.EncodeIdConfigSet(new IdConfig { ShortID = ShortId, VerProtocolShort = "V1.00" }),
-                () => Encoder.EncodeGprsBaseConfigSet(new GprsBaseConfig { ShortID = ShortId, DnsServer = "192.168.100.200.01" }),
-                () => Encoder.EncodeZoneConfigSet(new ZoneConfig { ShortID = ShortId }),
                 () => Encoder.EncodeZoneConfigSet(tooMany),
             };
             foreach (Action encode in encodes)

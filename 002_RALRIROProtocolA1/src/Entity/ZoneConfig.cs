@@ -55,16 +55,16 @@ namespace RALRIRO.Protocol.A1.Entity
         }
 
         /// <summary>
-        /// Проверяет количество зон (1-64) и общее количество точек (не больше 256).
+        /// Проверяет количество зон (не больше 64) и общее количество точек (не больше 256).
         /// </summary>
         /// <param name="errorMessage">Сообщение об ошибке.</param>
         /// <returns>True - если проверка прошла успешно, иначе false.</returns>
         public override bool Validate(out String errorMessage)
         {
             errorMessage = String.Empty;
-            if (ZoneCount < 1 || ZoneCount > 64)
+            if (ZoneCount > 64)
             {
-                errorMessage = String.Format("A1_11. Значение атрибута {0} сущности {1} должно быть в диапазоне от {2} до {3}.", "ZoneCount(Количество зон)", "ZoneConfig(Конфигурация контрольных зон)", 1, 64);
+                errorMessage = String.Format("A1_11. Значение атрибута {0} сущности {1} должно быть в диапазоне от {2} до {3}.", "ZoneCount(Количество зон)", "ZoneConfig(Конфигурация контрольных зон)", 0, 64);
                 return false;
             }
 
