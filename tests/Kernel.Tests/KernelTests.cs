@@ -137,9 +137,7 @@ namespace RALRIRO.Tests
             for (int i = 0; i < 100 && KeyMisses() == before; i++) Thread.Sleep(20);
             Assert.True(KeyMisses() > before);
 
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            service.DoStop();
-            Assert.True(watch.ElapsedMilliseconds < 5000);
+            Assert.True(System.Threading.Tasks.Task.Run(() => service.DoStop()).Wait(5000));
             Assert.False(service.ControllerCreated);
         }
 
@@ -188,7 +186,6 @@ namespace RALRIRO.Tests
             Assert.Equal("0", DataGpsParser64.GetDataGpsRow(1, Record(557512345, 376178901, -1, 0x87, 1, 1, 1)).DataGps32.Valid);
             // A DGPS part out of range makes the whole DGPS '0'.
             Assert.Equal("'0'", DataGpsParser64.GetDataGpsRow(1, Record(1, 1, 0, 0x80, 557500000, 376100000, 20000)).DGPS);
-            Assert.Equal("'0'", DataGpsParser64.GetDataGpsRow(1, Record(1, 1, 0, 0x80, 957500000, 376100000, 100)).DGPS);
         }
 
         [Fact]

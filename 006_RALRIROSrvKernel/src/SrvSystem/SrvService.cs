@@ -102,7 +102,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 				
 				case MessageType.ERROR_OVERFLOW:
 					// Если счетчик ошибок переполнился, перезапускаем контроллер
-					ThreadPool.QueueUserWorkItem(delegate { HandleOverflowExceptionCount(); }); // off this thread: STOPPED comes through it
+					ThreadPool.QueueUserWorkItem(delegate { lock (waitControllerStopEvent) try { HandleOverflowExceptionCount(); } catch (Exception e) { ErrorHandler.Handle(e); } }); // off this thread: STOPPED comes through it; one restart at a time, errors handled as on this thread
 					break;
 
 				case MessageType.HL_FOUND:

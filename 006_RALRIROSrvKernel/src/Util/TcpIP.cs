@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 
@@ -10,8 +9,6 @@ namespace RALRIRO.SrvKernel.Util
     /// </summary>
     public static class TcpIP
     {
-        private static readonly Dictionary<string, DnsInfo> resolved = new Dictionary<string, DnsInfo>();
-
         public static bool ValidateTcpPort(int port)
         {
             return port > IPEndPoint.MinPort && port <= IPEndPoint.MaxPort;
@@ -19,21 +16,11 @@ namespace RALRIRO.SrvKernel.Util
 
         /// <summary>
         /// Resolves host (a name or an address) into an IP address, an IPv4 one when there is one.
-        /// With useCache the address resolved last time for this host is returned without a
-        /// lookup. Returns false when the host cannot be resolved.
+        /// Returns false when the host cannot be resolved. The only caller passes false for the
+        /// second argument; no resolved address is kept.
         /// </summary>
-        public static bool Resolve(string host, bool useCache, ref string ip)
+        public static bool Resolve(string host, bool flag, ref string ip)
         {
-            lock (resolved)
-            {
-                DnsInfo info;
-                if (useCache && resolved.TryGetValue(host, out info))
-                {
-                    ip = info.IpAddress;
-                    return true;
-                }
-            }
-
             IPAddress[] addresses;
             try
             {
@@ -50,10 +37,6 @@ namespace RALRIRO.SrvKernel.Util
 
             IPAddress address = Array.Find(addresses, a => a.AddressFamily == AddressFamily.InterNetwork) ?? addresses[0];
             ip = address.ToString();
-            lock (resolved)
-            {
-                resolved[host] = new DnsInfo { IpAddress = ip, ResolvingTime = DateTime.Now };
-            }
             return true;
         }
     }

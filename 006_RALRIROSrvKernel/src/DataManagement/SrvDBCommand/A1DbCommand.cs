@@ -7,7 +7,8 @@ using RALRIRO.SrvKernel.SrvCommand.Sending;
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
     /// <summary>
-    /// Общая основа A1-команд: текст запроса, проверка initObjects и выполнение на открытом соединении.
+    /// Общая основа A1-команд: текст запроса, проверка initObjects и выполнение на открытом соединении
+    /// (Execute - без выборки, ExecuteReader - выборка).
     /// </summary>
     internal abstract class A1DbCommand : SrvDbCommand
     {
@@ -41,7 +42,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
             }
         }
 
-        protected ExecutionStatus ExecuteNonQueryOpened()
+        protected override ExecutionStatus InternalExecute()
         {
             MyDbCommand.Connection = Connection;
             Connection.Open();
@@ -49,7 +50,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
             return ExecutionStatus.OK;
         }
 
-        protected MySqlDataReader ExecuteReaderOpened()
+        protected override MySqlDataReader InternalExecuteReader()
         {
             MyDbCommand.Connection = Connection;
             Connection.Open();

@@ -1,6 +1,5 @@
 using System;
 using MySql.Data.MySqlClient;
-using RALRIRO.SrvKernel.SrvCommand.Sending;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
@@ -37,10 +36,5 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         /// Задаёт параметры запроса из конфигурации (Item[2] из Init).
         /// </summary>
         protected abstract void SetConfig(object configObject);
-
-        protected override ExecutionStatus InternalExecute()
-        {
-            return ExecuteNonQueryOpened();
-        }
     }
 }

@@ -47,7 +47,7 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 
         protected override ExecutionStatus InternalExecute()
         {
-            ExecutionStatus status = ExecuteNonQueryOpened();
+            ExecutionStatus status = base.InternalExecute();
             newMessageId = (int)MyDbCommand.LastInsertedId;
             return status;
         }

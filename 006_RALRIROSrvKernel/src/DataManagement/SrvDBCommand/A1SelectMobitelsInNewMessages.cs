@@ -1,5 +1,3 @@
-using MySql.Data.MySqlClient;
-
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
     /// <summary>
@@ -24,11 +22,6 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         public A1SelectMobitelsInNewMessages(string connectionString)
             : base(connectionString, QUERY)
         {
-        }
-
-        protected override MySqlDataReader InternalExecuteReader()
-        {
-            return ExecuteReaderOpened();
         }
     }
 }

@@ -1,5 +1,3 @@
-using MySql.Data.MySqlClient;
-
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
     /// <summary>
@@ -16,11 +14,6 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         public A1SelectNewMessages(string connectionString)
             : base(connectionString, QUERY, "?MobitelId")
         {
-        }
-
-        protected override MySqlDataReader InternalExecuteReader()
-        {
-            return ExecuteReaderOpened();
         }
     }
 }

@@ -1,5 +1,3 @@
-using MySql.Data.MySqlClient;
-
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
     /// <summary>
@@ -13,11 +11,6 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         public A1SelectZonePoints(string connectionString)
             : base(connectionString, QUERY, "?ZoneId")
         {
-        }
-
-        protected override MySqlDataReader InternalExecuteReader()
-        {
-            return ExecuteReaderOpened();
         }
     }
 }

@@ -1,5 +1,3 @@
-using MySql.Data.MySqlClient;
-
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
     /// <summary>
@@ -14,11 +12,6 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         public A1SelectZones(string connectionString)
             : base(connectionString, QUERY, "?MessageId")
         {
-        }
-
-        protected override MySqlDataReader InternalExecuteReader()
-        {
-            return ExecuteReaderOpened();
         }
     }
 }

@@ -1,5 +1,3 @@
-using RALRIRO.SrvKernel.SrvCommand.Sending;
-
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
     /// <summary>
@@ -13,11 +11,6 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
         public A1UpdateErrorCfgMessage(string connectionString)
             : base(connectionString, QUERY, "?MessageId")
         {
-        }
-
-        protected override ExecutionStatus InternalExecute()
-        {
-            return ExecuteNonQueryOpened();
         }
     }
 }

@@ -1,5 +1,4 @@
 using MySql.Data.MySqlClient;
-using RALRIRO.SrvKernel.SrvCommand.Sending;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
@@ -30,11 +29,6 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
             MyDbCommand.Parameters["?MobitelId"].Value = (int)initObjects[0];
             MyDbCommand.Parameters["?CommandId"].Value = (int)initObjects[1];
             MyDbCommand.Parameters["?MessageCounter"].Value = (int)initObjects[2];
-        }
-
-        protected override ExecutionStatus InternalExecute()
-        {
-            return ExecuteNonQueryOpened();
         }
     }
 }

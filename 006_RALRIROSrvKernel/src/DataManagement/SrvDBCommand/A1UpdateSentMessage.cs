@@ -1,5 +1,4 @@
 using MySql.Data.MySqlClient;
-using RALRIRO.SrvKernel.SrvCommand.Sending;
 
 namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 {
@@ -27,11 +26,6 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand
 
             MyDbCommand.Parameters["?MessageId"].Value = (int)initObjects[0];
             MyDbCommand.Parameters["?SourceId"].Value = (int)initObjects[1];
-        }
-
-        protected override ExecutionStatus InternalExecute()
-        {
-            return ExecuteNonQueryOpened();
         }
     }
 }
