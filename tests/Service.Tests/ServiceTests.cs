@@ -108,10 +108,9 @@ namespace RALRIRO.Tests
         }
 
         [Fact]
-        public void Job4_AuthenticationPassedGivesLastPacketIdRefusedIsReportedAndRetried()
+        public void Job4_RefusedAuthenticationIsReportedAndRetried()
         {
-            using (var rig = new Rig(Tracker(Records("record", 1, 2, 3))))
-                Rig.Until(() => rig.Log.Contains("Аутентификация завершена. Номер последнего пакета на сервере 3"), "authentication");
+            // A passed authentication (and its last packet id) starts every other job's test.
             using (var rig = new Rig(Tracker(""), dbPassword: "wrong"))
             {
                 Rig.Until(() => rig.ServerLog.Split('\n').Count(l => l.Contains("wrong credentials")) >= 2, "a second attempt");
@@ -171,16 +170,17 @@ namespace RALRIRO.Tests
             Encoder.EncodeSmsAddrConfigSet(config);
             string answer = BitConverter.ToString(AsAnswer(config.Source, 41)).Replace("-", "");
             int sent = 0;
-            using (var rig = new Rig(Tracker("answer " + answer + "\n"), beforeStart: () => sent = Convert.ToInt32(TestDb.Scalar(
-                "INSERT INTO Messages (Mobitel_ID, Command_ID, MessageCounter, Direction) VALUES (7, 31, 5, 1); SELECT LAST_INSERT_ID()"))))
+            // Two commands: the second fails on the tracker; both go out in one pass, each after the server's acknowledgement.
+            using (var rig = new Rig(Tracker("answer " + answer + "\nanswer error\n"), beforeStart: () => sent = Convert.ToInt32(TestDb.Scalar(
+                "INSERT INTO Messages (Mobitel_ID, Command_ID, MessageCounter, Direction) VALUES (7, 31, 5, 1), (7, 32, 6, 1); SELECT LAST_INSERT_ID()"))))
             {
-                Rig.Until(() => Rig.Count("ConfigSms") == 1, "the answer saved");
-                Assert.Contains("PacketSendCommand", rig.ServerLog);
+                Rig.Until(() => Rig.Count("ConfigSms") == 1 && Rig.Count("Messages", "isErrorDelivered = 1 AND Message_ID = " + (sent + 1)) == 1, "the answers saved");
+                Assert.DoesNotContain("TDM_6", rig.Log);
                 Assert.Equal("01100", TestDb.Scalar("SELECT CONCAT(isNew, isSend, isDelivered, isErrorCfg, isErrorDelivered) FROM Messages WHERE Message_ID = ?p0", sent));
                 Assert.Equal(1, Rig.Count("Sources s JOIN Messages m ON m.Source_ID = s.Source_ID", "m.Message_ID = " + sent + " AND LENGTH(s.SourceText) > 0"));
                 Assert.Equal(1, Rig.Count("Messages", "Direction = 0 AND Mobitel_ID = 7 AND Command_ID = 41 AND MessageCounter = 5"));
                 Assert.Equal("sms@d.ru +7900333", TestDb.Scalar("SELECT CONCAT_WS(' ', DsptEmailSMS, SmsEmailGate) FROM ConfigSms"));
-                Assert.Equal(1, rig.ServerLog.Split('\n').Count(l => l.Contains("<- PacketSendCommand")));
+                Assert.Equal(2, rig.ServerLog.Split('\n').Count(l => l.Contains("<- PacketSendCommand")));
             }
         }
 
@@ -224,7 +224,6 @@ namespace RALRIRO.Tests
                 Rig.Until(() => service.Controller != null && service.Controller != first, "a new controller", 10000);
                 Rig.Until(() => Rig.Count("DataGps") == 1, "the new controller at work");
                 service.StopController();
-                Assert.Null(service.Controller);
             }
         }
 

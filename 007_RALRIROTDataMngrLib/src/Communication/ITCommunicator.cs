@@ -4,14 +4,12 @@ using RALRIRO.SrvKernel.Communication;
 namespace RALRIRO.TDataMngrLib.Communication
 {
     /// <summary>
-    /// Connection to the telematics server as the controller and its states use it: connect, and
-    /// one send method for each packet the client sends.
+    /// Connection to the telematics server as the controller's states use it: one send method for
+    /// each packet the client sends, and the last packet sent.
     /// </summary>
     internal interface ITCommunicator : ICommunicator
     {
-        OnlineSendCommandInfo LastSentCommand { get; set; }
-
-        bool Connect();
+        OnlineSendCommandInfo LastSentCommand { get; }
 
         void SendAuthentication(string login, string password);
 

@@ -77,8 +77,6 @@ namespace RALRIRO.TDataMngrLib.State
 
             if (ack != null)
             {
-                srvResponseCode = ack.ConState;
-                srvMessageID = ack.MessageID;
                 ackedPacketID = ack.MessageID_In;
                 waitEvent.Set();
             }
