@@ -40,7 +40,7 @@ namespace RALRIRO.Tests
         public Rig(Dictionary<string, string> trackers, string dbPassword = "pw", Action beforeStart = null, bool start = true)
         {
             TestDb.UseTestDatabase();
-            foreach (string t in new[] { "Messages", "Sources", "ConfigSms", "Mobitels", "InternalMobitelConfig", "ServiceInit", "DataGps", "DataGpsBuffer", "DataGpsLost", "DataGpsLastPacket" })
+            foreach (string t in new[] { "Messages", "Sources", "ConfigSms", "Mobitels", "InternalMobitelConfig", "ServiceInit", "DataGps", "DataGpsBuffer", "DataGpsLost", "DataGpsLastPacket", "Zones", "ZonePoints" })
                 TestDb.Exec("DELETE FROM " + t);
             TestDb.Exec("INSERT INTO InternalMobitelConfig (ID, devIdShort) VALUES (70, 'T001')");
             TestDb.Exec("INSERT INTO Mobitels (Mobitel_ID, InternalMobitelConfig_ID) VALUES (7, 70)");

@@ -170,17 +170,24 @@ namespace RALRIRO.Tests
             Encoder.EncodeSmsAddrConfigSet(config);
             string answer = BitConverter.ToString(AsAnswer(config.Source, 41)).Replace("-", "");
             int sent = 0;
-            // Two commands: the second fails on the tracker; both go out in one pass, each after the server's acknowledgement.
-            using (var rig = new Rig(Tracker("answer " + answer + "\nanswer error\n"), beforeStart: () => sent = Convert.ToInt32(TestDb.Scalar(
-                "INSERT INTO Messages (Mobitel_ID, Command_ID, MessageCounter, Direction) VALUES (7, 31, 5, 1), (7, 32, 6, 1); SELECT LAST_INSERT_ID()"))))
+            // Three commands: the second fails on the tracker, the third (zones) goes out as 25 packets; all go out in
+            // one pass, each packet after the server's acknowledgement.
+            using (var rig = new Rig(Tracker("answer " + answer + "\nanswer error\n"), beforeStart: () =>
             {
-                Rig.Until(() => Rig.Count("ConfigSms") == 1 && Rig.Count("Messages", "isErrorDelivered = 1 AND Message_ID = " + (sent + 1)) == 1, "the answers saved");
+                sent = Convert.ToInt32(TestDb.Scalar("INSERT INTO Messages (Mobitel_ID, Command_ID, MessageCounter, Direction) " +
+                                                     "VALUES (7, 31, 5, 1), (7, 32, 6, 1), (7, 15, 7, 1); SELECT LAST_INSERT_ID()"));
+                TestDb.Exec("INSERT INTO Zones (Zone_ID, Message_ID, In_flag) VALUES (1, ?p0, 1)", sent + 2);
+                TestDb.Exec("INSERT INTO ZonePoints (Zone_ID, Latitude, Longitude) VALUES (1, 556000000, 376000000), (1, 556100000, 376000000), (1, 556000000, 376100000)");
+            }))
+            {
+                Rig.Until(() => Rig.Count("ConfigSms") == 1 && Rig.Count("Messages", "isErrorDelivered = 1 AND Message_ID = " + (sent + 1)) == 1
+                                && rig.ServerLog.Split('\n').Count(l => l.Contains("<- PacketSendCommand")) == 2 + 25, "the answers saved and the zones sent");
                 Assert.DoesNotContain("TDM_6", rig.Log);
                 Assert.Equal("01100", TestDb.Scalar("SELECT CONCAT(isNew, isSend, isDelivered, isErrorCfg, isErrorDelivered) FROM Messages WHERE Message_ID = ?p0", sent));
                 Assert.Equal(1, Rig.Count("Sources s JOIN Messages m ON m.Source_ID = s.Source_ID", "m.Message_ID = " + sent + " AND LENGTH(s.SourceText) > 0"));
                 Assert.Equal(1, Rig.Count("Messages", "Direction = 0 AND Mobitel_ID = 7 AND Command_ID = 41 AND MessageCounter = 5"));
                 Assert.Equal("sms@d.ru +7900333", TestDb.Scalar("SELECT CONCAT_WS(' ', DsptEmailSMS, SmsEmailGate) FROM ConfigSms"));
-                Assert.Equal(2, rig.ServerLog.Split('\n').Count(l => l.Contains("<- PacketSendCommand")));
+                Assert.Equal(25 * 320L, Convert.ToInt64(TestDb.Scalar("SELECT LENGTH(SourceText) FROM Sources s JOIN Messages m ON m.Source_ID = s.Source_ID WHERE m.Message_ID = ?p0", sent + 2)));
             }
         }
 

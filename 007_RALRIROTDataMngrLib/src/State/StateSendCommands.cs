@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using RALRIRO.SrvKernel.SrvSystem.Messages;
 using RALRIRO.SrvKernel.Logging;
@@ -7,6 +8,7 @@ using RALRIRO.SrvKernel.SrvCommand.Sending;
 using RALRIRO.TDataMngrLib.Communication;
 using RALRIRO.TDataMngrLib.DataManagement;
 using RALRIRO.Protocol.Online;
+using RALRIRO.Protocol.A1.Entity;
 
 namespace RALRIRO.TDataMngrLib.State
 {
@@ -49,24 +51,34 @@ namespace RALRIRO.TDataMngrLib.State
                 foreach (OutgoingMsg msg in msgHandler.GetOutgoingA1Messages(mobitelId, devIdShort))
                 {
                     if (shouldStop) return;
-                    if (dataManager.SaveOutMessage(msg.MessageId, msg.Message.Message) != ExecutionStatus.OK) continue;
+                    //конфигурация зон закодирована в несколько пакетов, которые хранит она сама
+                    ZoneConfig zones = msg.Message as ZoneConfig;
+                    List<byte[]> frames = zones != null ? zones.Source : new List<byte[]> { msg.Message.Source };
+                    string text = zones != null ? string.Concat(zones.Message) : msg.Message.Message;
+                    if (dataManager.SaveOutMessage(msg.MessageId, text) != ExecutionStatus.OK) continue;
 
-                    ackedPacketID = -1;
-                    communicator.SendCommand(devIdShort, msg.MessageId, msg.Message.Source);
-                    //ждем подтверждения сервера; оно может прийти раньше, чем SendCommand
-                    //запомнит номер отправленного пакета
-                    int sentPacketID = communicator.LastSentCommand.PacketID;
-                    DateTime deadline = DateTime.Now.AddMilliseconds(TSettings.SrvAnswerTimeout);
-                    while (ackedPacketID != sentPacketID && !shouldStop
-                           && waitEvent.WaitOne(Math.Max(0, (int)(deadline - DateTime.Now).TotalMilliseconds), false)) { }
-                    if (ackedPacketID != sentPacketID)
-                    {
-                        WriteTimeoutError();
-                        return;
-                    }
+                    foreach (byte[] frame in frames)
+                        if (!SendCommand(devIdShort, msg.MessageId, frame)) return;
                     dataManager.FixRepeatedMessages(mobitelId, (int)msg.Message.CommandID, msg.Message.MessageID);
                 }
             }
+        }
+
+        /// <summary>
+        /// Отправляет пакет команды и ждет подтверждения сервера; оно может прийти раньше, чем
+        /// SendCommand запомнит номер отправленного пакета.
+        /// </summary>
+        private bool SendCommand(string devIdShort, int messageId, byte[] frame)
+        {
+            ackedPacketID = -1;
+            communicator.SendCommand(devIdShort, messageId, frame);
+            int sentPacketID = communicator.LastSentCommand.PacketID;
+            DateTime deadline = DateTime.Now.AddMilliseconds(TSettings.SrvAnswerTimeout);
+            while (ackedPacketID != sentPacketID && !shouldStop
+                   && waitEvent.WaitOne(Math.Max(0, (int)(deadline - DateTime.Now).TotalMilliseconds), false)) { }
+            if (ackedPacketID == sentPacketID) return true;
+            WriteTimeoutError();
+            return false;
         }
 
         public override void HandleCommand(object parameters)
