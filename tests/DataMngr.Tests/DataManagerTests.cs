@@ -33,20 +33,6 @@ namespace RALRIRO.TDataMngrLib.Tests
             return dm;
         }
 
-        /// <summary>A 64-byte tracker record: valid fix, 5 satellites.</summary>
-        private static byte[] Record(int logId)
-        {
-            byte[] p = new byte[64];
-            BitConverter.GetBytes(logId).CopyTo(p, 0);
-            BitConverter.GetBytes(1600000000 + logId).CopyTo(p, 4);
-            BitConverter.GetBytes(556000000).CopyTo(p, 8);
-            BitConverter.GetBytes(376000000).CopyTo(p, 12);
-            BitConverter.GetBytes((short)40).CopyTo(p, 16);
-            p[20] = 0x85;
-            p[62] = 1;
-            return p;
-        }
-
         private static long Count(string table, string where = "1")
         {
             return Convert.ToInt64(TestDb.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + where));
@@ -64,10 +50,10 @@ namespace RALRIRO.TDataMngrLib.Tests
             Assert.Equal("T001", dm.GetMobitelsCfg().Single().DevIdShort);
             var packets = new List<NewPacketFromTT>
             {
-                new NewPacketFromTT { LoginTT = "T001", Packet = Record(1), ID_packet = 101 },
-                new NewPacketFromTT { LoginTT = "T999", Packet = Record(2), ID_packet = 150 },
+                new NewPacketFromTT { LoginTT = "T001", Packet = TestData.Record(1), ID_packet = 101 },
+                new NewPacketFromTT { LoginTT = "T999", Packet = TestData.Record(2), ID_packet = 150 },
                 new NewPacketFromTT { LoginTT = "T001", Packet = new byte[32], ID_packet = 102 },
-                new NewPacketFromTT { LoginTT = "T001", Packet = Record(3), ID_packet = 103 },
+                new NewPacketFromTT { LoginTT = "T001", Packet = TestData.Record(3), ID_packet = 103 },
             };
 
             SendingInfo info = new InsertSetDataGpsCommand(dm, null, packets).Execute();
@@ -87,7 +73,7 @@ namespace RALRIRO.TDataMngrLib.Tests
         public void QueryResultIsStoredAndSkippedIdsBecomeLostRange()
         {
             DataManager dm = NewDataManager();
-            var result = new Dictionary<long, byte[]> { { 10, Record(1) }, { 11, Record(2) }, { 15, Record(3) } };
+            var result = new Dictionary<long, byte[]> { { 10, TestData.Record(1) }, { 11, TestData.Record(2) }, { 15, TestData.Record(3) } };
 
             new InsertQueryDataGpsCommand(dm, null, result, 7, "T001").Execute();
 
@@ -100,7 +86,7 @@ namespace RALRIRO.TDataMngrLib.Tests
 
             // The range queried again (the server sends both ends too): nothing doubles, no new range.
             var again = new Dictionary<long, byte[]>();
-            for (int id = 11; id <= 15; id++) again.Add(id, Record(id));
+            for (int id = 11; id <= 15; id++) again.Add(id, TestData.Record(id));
             new InsertQueryDataGpsCommand(dm, null, again, 7, "T001").Execute();
             Assert.Equal(6, Count("DataGps", "Mobitel_ID = 7"));
             Assert.Equal(1, Count("DataGpsLost"));
@@ -138,7 +124,7 @@ namespace RALRIRO.TDataMngrLib.Tests
             DataManager dm = NewDataManager();
             var rows = new List<string>();
             for (int i = 1; i <= 8; i++)
-                rows.Add(DataGpsParser64.GetDataGpsRow(7, Record(i)).GetAssembledRow() + "," + (i == 3 ? "bad" : (200 + i).ToString()));
+                rows.Add(DataGpsParser64.GetDataGpsRow(7, TestData.Record(i)).GetAssembledRow() + "," + (i == 3 ? "bad" : (200 + i).ToString()));
 
             dm.InsertDataGPS(rows.ToArray());
             dm.ManualFlushDataGpsBuffer();

@@ -44,20 +44,6 @@ namespace RALRIRO.Tests
             return (string)TestDb.Scalar("SELECT CONCAT(isNew, isDelivered, isErrorCfg, isErrorDelivered) FROM Messages WHERE Message_ID = ?p0", messageId);
         }
 
-        /// <summary>The frame as the tracker answers it: same payload, answer code, new CRC.</summary>
-        private static byte[] AsAnswer(byte[] frame, byte code)
-        {
-            byte[] answer = (byte[])frame.Clone();
-            byte[] level1 = new byte[144];
-            Array.Copy(answer, 16, level1, 0, 144);
-            byte[] level3 = Level1Converter.Decode6BitTo8(level1.Skip(8).ToArray());
-            level3[0] = code;
-            Array.Copy(Level1Converter.Encode8BitTo6(level3), 0, level1, 8, 136);
-            level1[7] = Level1Converter.ValueToSymbol(Util.CalculateLevel1CRC(level1, 0, 136));
-            Array.Copy(level1, 0, answer, 16, 144);
-            return answer;
-        }
-
         private static string ReadLogs()
         {
             string dir = Logger.GetLogPath();
@@ -93,7 +79,7 @@ namespace RALRIRO.Tests
             Assert.Equal(320, query.Message.Length);
 
             // The set frame carries the database row: the tracker's echo decodes to it.
-            var echo = (SmsAddrConfig)Decoder.DecodeMessage(AsAnswer(sms.Source, 21));
+            var echo = (SmsAddrConfig)Decoder.DecodeMessage(TestData.AsAnswer(sms.Source, 21));
             Assert.Equal(new[] { "A001", "5", "sms@d.ru", "gprs@d.ru", "+7900111", "+7900222", "+7900333" },
                 new[] { echo.ShortID, echo.MessageID.ToString(), echo.DsptEmailSMS, echo.DsptEmailGprs, echo.SmsCentre, echo.SmsDspt, echo.SmsEmailGate });
 
@@ -111,7 +97,7 @@ namespace RALRIRO.Tests
             var config = new SmsAddrConfig { ShortID = "A001", MessageID = 9, DsptEmailSMS = "sms@d.ru", DsptEmailGprs = "g@d.ru",
                                              SmsCentre = "+7900111", SmsDspt = "+7900222", SmsEmailGate = "+7900333" };
             Encoder.EncodeSmsAddrConfigSet(config);
-            byte[] answer = AsAnswer(config.Source, 21);
+            byte[] answer = TestData.AsAnswer(config.Source, 21);
 
             handler.HandleIncomingMessage(answer, 0, sent);
 
@@ -125,7 +111,7 @@ namespace RALRIRO.Tests
             // A provider answer stores its init string (not the frame) in ConfigGprsInit.
             var provider = new GprsProviderConfig { ShortID = "A001", MessageID = 10, Domain = "internet.ru", InitString = "AT+CGDCONT=1" };
             Encoder.EncodeGprsProviderConfigSet(provider);
-            handler.HandleIncomingMessage(AsAnswer(provider.Source, 64), 0, Queue(54, 10));
+            handler.HandleIncomingMessage(TestData.AsAnswer(provider.Source, 64), 0, Queue(54, 10));
             Assert.Equal("internet.ru AT+CGDCONT=1", TestDb.Scalar("SELECT CONCAT_WS(' ', g.Domain, g.InitString) FROM ConfigGprsInit g " +
                 "JOIN Messages m ON m.Message_ID = g.Message_ID WHERE m.Command_ID = 64 AND m.Direction = 0"));
         }
@@ -140,7 +126,7 @@ namespace RALRIRO.Tests
             int sent = Queue(11, 2);
             var config = new SmsAddrConfig { ShortID = "ZZZZ", MessageID = 2 };
             Encoder.EncodeSmsAddrConfigSet(config);
-            string log = LogOf(() => handler.HandleIncomingMessage(AsAnswer(config.Source, 21), 0, sent));
+            string log = LogOf(() => handler.HandleIncomingMessage(TestData.AsAnswer(config.Source, 21), 0, sent));
 
             Assert.Contains("Srv_171", log);
             Assert.Contains("ZZZZ", log);

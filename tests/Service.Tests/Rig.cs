@@ -105,19 +105,6 @@ namespace RALRIRO.Tests
             return Convert.ToInt64(TestDb.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + where));
         }
 
-        /// <summary>A 64-byte tracker record as a hex string: valid fix, log id = logId.</summary>
-        public static string Record(int logId)
-        {
-            byte[] p = new byte[64];
-            BitConverter.GetBytes(logId).CopyTo(p, 0);
-            BitConverter.GetBytes(1600000000 + logId).CopyTo(p, 4);
-            BitConverter.GetBytes(556000000).CopyTo(p, 8);
-            BitConverter.GetBytes(376000000).CopyTo(p, 12);
-            BitConverter.GetBytes((short)40).CopyTo(p, 16);
-            p[20] = 0x85;
-            return BitConverter.ToString(p).Replace("-", "");
-        }
-
         public static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);

@@ -29,7 +29,7 @@ namespace RALRIRO.Tests
 
         private static string Records(string kind, params int[] ids)
         {
-            return string.Concat(ids.Select(id => kind + " " + id + " " + Rig.Record(id) + "\n"));
+            return string.Concat(ids.Select(id => kind + " " + id + " " + BitConverter.ToString(TestData.Record(id)).Replace("-", "") + "\n"));
         }
 
         private static StatisticsReader IpcReader(string channel)
@@ -148,27 +148,13 @@ namespace RALRIRO.Tests
             }
         }
 
-        /// <summary>The frame as the tracker answers it: same payload, answer code, new CRC.</summary>
-        private static byte[] AsAnswer(byte[] frame, byte code)
-        {
-            byte[] answer = (byte[])frame.Clone();
-            byte[] level1 = new byte[144];
-            Array.Copy(answer, 16, level1, 0, 144);
-            byte[] level3 = Level1Converter.Decode6BitTo8(level1.Skip(8).ToArray());
-            level3[0] = code;
-            Array.Copy(Level1Converter.Encode8BitTo6(level3), 0, level1, 8, 136);
-            level1[7] = Level1Converter.ValueToSymbol(Util.CalculateLevel1CRC(level1, 0, 136));
-            Array.Copy(level1, 0, answer, 16, 144);
-            return answer;
-        }
-
         [Fact]
         public void Job7_CommandIsSentRecordedAndItsAnswerSaved()
         {
             var config = new SmsAddrConfig { ShortID = "T001", MessageID = 5, DsptEmailSMS = "sms@d.ru", DsptEmailGprs = "g@d.ru",
                                              SmsCentre = "+7900111", SmsDspt = "+7900222", SmsEmailGate = "+7900333" };
             Encoder.EncodeSmsAddrConfigSet(config);
-            string answer = BitConverter.ToString(AsAnswer(config.Source, 41)).Replace("-", "");
+            string answer = BitConverter.ToString(TestData.AsAnswer(config.Source, 41)).Replace("-", "");
             int sent = 0;
             // Three commands: the second fails on the tracker, the third (zones) goes out as 25 packets; all go out in
             // one pass, each packet after the server's acknowledgement.
