@@ -24,6 +24,7 @@ namespace RALRIRO.Tests
     public sealed class Rig : IDisposable, IMsgDispatcher
     {
         private static readonly StringWriter console = new StringWriter();
+        private static readonly TextWriter consoleOut = TextWriter.Synchronized(console);
         private readonly List<MessageType> posted = new List<MessageType>();
         private readonly string dataDir = Path.Combine(Path.GetTempPath(), "tdm-srv-" + Guid.NewGuid().ToString("N"));
         private readonly int logMark, consoleMark;
@@ -33,7 +34,7 @@ namespace RALRIRO.Tests
 
         static Rig()
         {
-            Console.SetOut(TextWriter.Synchronized(console));
+            Console.SetOut(consoleOut);
         }
 
         /// <summary>trackers: file name (tracker id) and its lines; dbPassword: the password in ServiceInit.</summary>
@@ -52,7 +53,7 @@ namespace RALRIRO.Tests
             Server = OnlineServer.Program.Start(new[] { "--port", Port.ToString(), "--login", "user", "--password", "pw", "--data", dataDir });
             if (beforeStart != null) beforeStart();
             logMark = ReadLog().Length;
-            consoleMark = console.ToString().Length;
+            consoleMark = ConsoleText().Length;
             if (start) Controller = Start(this);
         }
 
@@ -78,7 +79,13 @@ namespace RALRIRO.Tests
         public string Log { get { return ReadLog().Substring(logMark); } }
 
         /// <summary>The stand-in server's console lines since the controller started.</summary>
-        public string ServerLog { get { return console.ToString().Substring(consoleMark); } }
+        public string ServerLog { get { return ConsoleText().Substring(consoleMark); } }
+
+        // the synchronized writer locks itself while the server writes; read under the same lock
+        private static string ConsoleText()
+        {
+            lock (consoleOut) return console.ToString();
+        }
 
         public static string Errors { get { return string.Join("\n", new StatisticsReader().GetErrorLst()); } }
 
