@@ -134,7 +134,7 @@ namespace RALRIRO.Tests
             int before = KeyMisses();
             var service = new TestService();
             service.Start();
-            for (int i = 0; i < 100 && KeyMisses() == before; i++) Thread.Sleep(20);
+            for (int i = 0; i < 250 && KeyMisses() == before; i++) Thread.Sleep(20);
             Assert.True(KeyMisses() > before);
 
             Assert.True(System.Threading.Tasks.Task.Run(() => service.DoStop()).Wait(5000));
