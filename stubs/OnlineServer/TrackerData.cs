@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using RALRIRO.Protocol.A1;
 
 namespace OnlineServer
 {
@@ -79,10 +80,7 @@ namespace OnlineServer
         private static byte[] FromHex(string hex)
         {
             if (hex.Length % 2 != 0) throw new FormatException("odd number of hex digits: " + hex);
-            byte[] bytes = new byte[hex.Length / 2];
-            for (int i = 0; i < bytes.Length; i++)
-                bytes[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
-            return bytes;
+            return Level1Converter.StringToByteArray(hex);
         }
     }
 }

@@ -29,7 +29,7 @@ namespace RALRIRO.Tests
 
         private static string Records(string kind, params int[] ids)
         {
-            return string.Concat(ids.Select(id => kind + " " + id + " " + BitConverter.ToString(TestData.Record(id)).Replace("-", "") + "\n"));
+            return string.Concat(ids.Select(id => kind + " " + id + " " + Util.GetStringFromByteArray(TestData.Record(id)) + "\n"));
         }
 
         private static StatisticsReader IpcReader(string channel)
@@ -154,7 +154,7 @@ namespace RALRIRO.Tests
             var config = new SmsAddrConfig { ShortID = "T001", MessageID = 5, DsptEmailSMS = "sms@d.ru", DsptEmailGprs = "g@d.ru",
                                              SmsCentre = "+7900111", SmsDspt = "+7900222", SmsEmailGate = "+7900333" };
             Encoder.EncodeSmsAddrConfigSet(config);
-            string answer = BitConverter.ToString(TestData.AsAnswer(config.Source, 41)).Replace("-", "");
+            string answer = Util.GetStringFromByteArray(TestData.AsAnswer(config.Source, 41));
             int sent = 0;
             // Three commands: the second fails on the tracker, the third (zones) goes out as 25 packets; all go out in
             // one pass, each packet after the server's acknowledgement.

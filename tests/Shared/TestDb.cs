@@ -52,17 +52,16 @@ namespace RALRIRO.Tests
 
         public static int Exec(string sql, params object[] args)
         {
-            using (var c = new MySqlConnection(ConnectionString))
-            using (var cmd = new MySqlCommand(sql, c))
-            {
-                for (int i = 0; i < args.Length; i++)
-                    cmd.Parameters.AddWithValue("?p" + i, args[i]);
-                c.Open();
-                return cmd.ExecuteNonQuery();
-            }
+            return Run(sql, args, cmd => cmd.ExecuteNonQuery());
         }
 
         public static object Scalar(string sql, params object[] args)
+        {
+            return Run(sql, args, cmd => cmd.ExecuteScalar());
+        }
+
+        /// <summary>Runs sql on a new connection with args bound as ?p0, ?p1, ...</summary>
+        private static T Run<T>(string sql, object[] args, Func<MySqlCommand, T> execute)
         {
             using (var c = new MySqlConnection(ConnectionString))
             using (var cmd = new MySqlCommand(sql, c))
@@ -70,7 +69,7 @@ namespace RALRIRO.Tests
                 for (int i = 0; i < args.Length; i++)
                     cmd.Parameters.AddWithValue("?p" + i, args[i]);
                 c.Open();
-                return cmd.ExecuteScalar();
+                return execute(cmd);
             }
         }
     }
