@@ -19,7 +19,7 @@ namespace RALRIRO.SrvKernel
         /// <summary>
         /// Path of the settings file read by LoadSettings.
         /// </summary>
-        public static string SettingsFilePath { get; set; } =
+        public static string SettingsFilePath { get; } =
             Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.ini");
 
         public static string DataBaseHost

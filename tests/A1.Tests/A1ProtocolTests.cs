@@ -160,9 +160,9 @@ namespace A1.Tests
         }
 
         [Theory]
-        [InlineData(21)] [InlineData(41)] [InlineData(22)] [InlineData(42)] [InlineData(23)] [InlineData(43)] [InlineData(24)] [InlineData(44)]
-        [InlineData(27)] [InlineData(47)] [InlineData(60)] [InlineData(80)] [InlineData(61)] [InlineData(81)] [InlineData(62)] [InlineData(82)]
-        [InlineData(63)] [InlineData(83)] [InlineData(64)] [InlineData(84)]
+        // One code of each pair that shares a Decoder branch (21/41, ..., 64/84).
+        [InlineData(21)] [InlineData(22)] [InlineData(23)] [InlineData(24)] [InlineData(27)]
+        [InlineData(60)] [InlineData(61)] [InlineData(62)] [InlineData(63)] [InlineData(64)]
         public void ConfigAnswerDecodesToItsEntityWithTheFieldsPutIn(int answer)
         {
             // The answer carries the same data layout as its set command, so the set frame's level 3 is re-sent under the answer code.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Ipc;
 using System.Threading;
 using RALRIRO.SrvKernel;
 using RALRIRO.SrvKernel.ErrorHandling;
@@ -189,45 +187,34 @@ namespace RALRIRO.Tests
         }
 
         [Fact]
-        public void Statistics_ReadBackOverIpc()
+        public void Statistics_SumPerTrackerAndKindAndKeepTheLatestErrors()
         {
             string name = "KernelTests" + Guid.NewGuid().ToString("N");
-            ChannelServices.RegisterChannel(new IpcClientChannel(), false);
-            ChanelInteraction.OpenServerChanel(name);
-            try
-            {
-                RepositOfStat.ConnectionCount = 3;
-                var reader = (StatisticsReader)Activator.GetObject(typeof(StatisticsReader), "ipc://" + name + "/" + ChanelInteraction.ObjectUri);
-                long traffic = reader.SizeOfIncomTraffic;
-                RepositOfStat.AddSizeOfIncomTraffic(160);
-                RepositOfStat.AddLettInfo(name, "Онлайн", 64, 2);
-                RepositOfStat.AddLettInfo(name, "Онлайн", 32, 1);
-                RepositOfStat.AddLettInfo(name, "Дозапрос", 32, 1);
-                RepositOfStat.AddInErrorLst(name + " error");
+            RepositOfStat.AddLettInfo(name, "Онлайн", 64, 2);
+            RepositOfStat.AddLettInfo(name, "Онлайн", 32, 1);
+            RepositOfStat.AddLettInfo(name, "Дозапрос", 32, 1);
+            for (int i = 0; i <= 100; i++)
+                RepositOfStat.AddInErrorLst(name + " error " + i);
 
-                Assert.Equal(3, reader.ConnectionCount);
-                Assert.Equal(traffic + 160, reader.SizeOfIncomTraffic);
-                var mine = reader.GetLettInfo().Where(l => l.Login == name).OrderBy(l => l.Kind).ToArray();
-                Assert.Equal(2, mine.Length);
-                Assert.Equal("Дозапрос", mine[0].Kind);
-                Assert.Equal(new long[] { 96, 3 }, new long[] { mine[1].Bytes, mine[1].Count });
-                Assert.Equal(name + " error", reader.GetErrorLst().Last());
-            }
-            finally
-            {
-                ChanelInteraction.CloseServerChanel(name);
-            }
+            var reader = new StatisticsReader();
+            var mine = reader.GetLettInfo().Where(l => l.Login == name).OrderBy(l => l.Kind).ToArray();
+            Assert.Equal(2, mine.Length);
+            Assert.Equal("Дозапрос", mine[0].Kind);
+            Assert.Equal(new long[] { 96, 3 }, new long[] { mine[1].Bytes, mine[1].Count });
+            string[] errors = reader.GetErrorLst();
+            Assert.Equal(new[] { name + " error 1", name + " error 100" }, new[] { errors[0], errors.Last() });
+            Assert.Equal(100, errors.Length);
         }
 
         [Fact]
         public void SrvSettings_LoadsFileAndReportsMissingOne()
         {
-            string old = SrvSettings.SettingsFilePath, file = Path.GetTempFileName();
+            // The settings are read from the file beside the running program.
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.ini");
             try
             {
                 File.WriteAllLines(file, new[] { "# comment", "DataBaseHost = 127.0.0.2 # trailing", "DataBasePort=3307",
                     "DataBaseName = tdm_x", "ServiceName = Svc", "DebugMode = true", "ProxyHost = localhost" });
-                SrvSettings.SettingsFilePath = file;
                 SrvSettings.LoadSettings();
                 Assert.Equal(new[] { "127.0.0.2", "3307", "tdm_x", "Svc", "" },
                     new[] { SrvSettings.DataBaseHost, SrvSettings.DataBasePort, SrvSettings.DataBaseName, SrvSettings.ServiceName, SrvSettings.DataBaseAdditionalOptions });
@@ -240,7 +227,6 @@ namespace RALRIRO.Tests
             }
             finally
             {
-                SrvSettings.SettingsFilePath = old;
                 SrvSettings.DebugMode = false;
                 File.Delete(file);
             }

@@ -102,7 +102,8 @@ namespace RALRIRO.SrvKernel.SrvSystem
 				
 				case MessageType.ERROR_OVERFLOW:
 					// Если счетчик ошибок переполнился, перезапускаем контроллер
-					ThreadPool.QueueUserWorkItem(delegate { lock (waitControllerStopEvent) try { HandleOverflowExceptionCount(); } catch (Exception e) { ErrorHandler.Handle(e); } }); // off this thread: STOPPED comes through it; one restart at a time, errors handled as on this thread
+					// Off the dispatcher thread, because the controller's STOPPED comes through it
+					ThreadPool.QueueUserWorkItem(RestartAfterOverflow);
 					break;
 
 				case MessageType.HL_FOUND:
@@ -414,6 +415,22 @@ namespace RALRIRO.SrvKernel.SrvSystem
 		protected virtual void HandleControllerStopped()
 		{
 			this.waitControllerStopEvent.Set();
+		}
+
+		// One restart at a time; its errors are handled as on the dispatcher thread.
+		private void RestartAfterOverflow(object state)
+		{
+			lock (waitControllerStopEvent)
+			{
+				try
+				{
+					HandleOverflowExceptionCount();
+				}
+				catch (Exception e)
+				{
+					ErrorHandler.Handle(e);
+				}
+			}
 		}
 
 		/// <summary>
