@@ -137,7 +137,7 @@ namespace RALRIRO.SrvKernel.ErrorHandling
                     errorMessage = String.Format(WARNING_MESSAGE, ex.Message);
                     break;
 
-                // Any level other than ERROR, MildError or WARNING produces an empty message, but that
+                // Every defined level is handled above; any other value produces an empty message, but that
                 // message is still written to the log.
                 default:
                     errorMessage = "";
