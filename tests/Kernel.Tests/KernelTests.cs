@@ -207,6 +207,21 @@ namespace RALRIRO.Tests
         }
 
         [Fact]
+        public void Logger_KeepsWritingWhileTheLogIsOpenForReading()
+        {
+            // A reader of the log (a viewer, the service tests) opens it between and during writes.
+            Logger.Write("first");
+            string file = Path.Combine(Logger.GetLogPath(), DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            Exception failed = null;
+            var writes = new Thread(() => { try { for (int i = 0; i < 2000; i++) Logger.Write("line " + i); } catch (Exception e) { failed = e; } });
+            writes.Start();
+            while (writes.IsAlive)
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    Thread.Sleep(1);
+            Assert.Null(failed);
+        }
+
+        [Fact]
         public void SrvSettings_LoadsFileAndReportsMissingOne()
         {
             // The settings are read from the file beside the running program.

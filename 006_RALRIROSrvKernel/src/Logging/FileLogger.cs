@@ -24,7 +24,14 @@ namespace RALRIRO.SrvKernel.Logging
             lock (sync)
             {
                 Directory.CreateDirectory(GetLogPath());
-                File.AppendAllText(Path.Combine(GetLogPath(), now.ToString("yyyy-MM-dd") + ".log"), line, Encoding.UTF8);
+                // Shared for reading and writing: under Mono a reader of the log that stays open would
+                // otherwise keep the previous write's FileShare.Read and refuse the next write.
+                using (var stream = new FileStream(Path.Combine(GetLogPath(), now.ToString("yyyy-MM-dd") + ".log"),
+                    FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                using (var writer = new StreamWriter(stream, Encoding.UTF8))
+                {
+                    writer.Write(line);
+                }
             }
         }
 
