@@ -23,13 +23,13 @@ namespace RALRIRO.Sockets
         public bool bEndOfAcceptConn = false;
         
         /// <summary>
-        /// Sets TCP-level KeepAlive on the listening socket only.
+        /// Sets KeepAlive on the listening socket only.
         /// </summary>
         public bool KeepAliveOn()
         {
             if (socket == null) return false;
             // Проверка, что клиент еще на другой стороне
-            socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.KeepAlive, true);
+            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
             return true;
         }
 
@@ -72,14 +72,13 @@ namespace RALRIRO.Sockets
         }
 
         /// <summary>
-        /// Passes null state, while AsyncAcceptCallback needs a Type to create the connection
-        /// object.
+        /// Accepts connections as plain ConnectionInfo objects.
         /// </summary>
         public void AsynchronousAcceptConnections()
         {
             try
             {
-                socket.BeginAccept(new AsyncCallback(AsyncAcceptCallback), null);
+                socket.BeginAccept(new AsyncCallback(AsyncAcceptCallback), typeof(ConnectionInfo));
             }
             catch (Exception exp)
             {

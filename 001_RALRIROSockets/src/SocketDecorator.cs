@@ -257,8 +257,8 @@ namespace RALRIRO.Sockets
                 byte[] buf = new byte[1];
                 socket.Blocking = false;
                 socket.Send(buf, 0, SocketFlags.None);
-                socket.Receive(buf, 1, SocketFlags.None);
-                bSend = true;
+                // Zero bytes read: the peer has closed the connection.
+                bSend = socket.Receive(buf, 1, SocketFlags.None) != 0;
             }
             catch (SocketException ex)
             {

@@ -257,9 +257,8 @@ namespace RALRIRO.Protocol.A1
         {
             EventConfig result = new EventConfig();
 
-            // Convert.ToSByte throws OverflowException for a byte above 127, so a raw value of 128
-            // or more fails the whole decode.
-            result.SpeedChange = Convert.ToSByte(command[0]);
+            // The byte carries a signed value: 128 and above are negative.
+            result.SpeedChange = unchecked((sbyte)command[0]);
             result.CourseBend = Level4Converter.BytesToUShort(command, 1);
             result.Distance1 = Level4Converter.BytesToUShort(command, 3);
             result.Distance2 = Level4Converter.BytesToUShort(command, 5);

@@ -237,7 +237,7 @@ namespace RALRIRO.Protocol.A1
       // + 2, ending at byte 82.
       int offset = 3;
       // Изменение скорости.
-      Util.FillCommandAttribute(new byte[] { Convert.ToByte(eventConfig.SpeedChange) }, command, offset, 1);
+      Util.FillCommandAttribute(new byte[] { unchecked((byte)eventConfig.SpeedChange) }, command, offset, 1);
       offset++;
       // Изменение курса.
       Util.FillCommandAttribute(Level4Converter.UShortToBytes(eventConfig.CourseBend), command, offset, 2);

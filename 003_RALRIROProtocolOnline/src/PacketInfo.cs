@@ -126,6 +126,7 @@ namespace RALRIRO.Protocol.Online
                     if (id_packet == -1)
                     {
                          BinaryFormatter binForm = new BinaryFormatter();
+                         binForm.Binder = new PacketSerializationBinder();
                          using (Stream s = new MemoryStream())
                          {
                              // записать саму сериализуемую конструкцию PacketInfo.

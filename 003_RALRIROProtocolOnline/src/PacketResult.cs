@@ -69,7 +69,7 @@ namespace RALRIRO.Protocol.Online
             byte[] res_bytes = null;
             if (result_query.Count != 0)
             {
-                lastIDInResult = result_query.GetEnumerator().Current.Key;
+                foreach (long id in result_query.Keys) lastIDInResult = id;
                 MemoryStream res = new MemoryStream();
                 try
                 {
@@ -168,7 +168,7 @@ namespace RALRIRO.Protocol.Online
                         {
                             s.Write(incomPack,ATR_LENGTH*3+header_pos,incomPack.Length-(ATR_LENGTH*3+header_pos));
                             s.Position = 0;
-                            res_query = (Dictionary<long, byte[]>) new BinaryFormatter().Deserialize( s );
+                            res_query = (Dictionary<long, byte[]>) new BinaryFormatter { Binder = new PacketSerializationBinder() }.Deserialize( s );
                         }
                     }
                 }

@@ -65,7 +65,7 @@ namespace RALRIRO.Protocol.Online
         public static byte[] AssemblePacket(string teletr, long param1,long param2, int message_id)
         {
             // | id | log | p1 | p2 |
-            byte[] attr_pack = new byte[_packetLength * 7];
+            byte[] attr_pack = new byte[_packetLength];
             PACK_SN_QU.CopyTo(attr_pack, 0);
             BitConverter.GetBytes(message_id).CopyTo(attr_pack,ATR_LENGTH);
             Encoding.ASCII.GetBytes(teletr).CopyTo(attr_pack, ATR_LENGTH * 2);
@@ -81,7 +81,7 @@ namespace RALRIRO.Protocol.Online
         public override byte[] AssemblePacket()
         {
             // | id | log | p1 | p2 |
-            byte[] attr_pack = new byte[_packetLength * 7];
+            byte[] attr_pack = new byte[_packetLength];
             PACK_SN_QU.CopyTo(attr_pack, 0);
             BitConverter.GetBytes(message_id).CopyTo(attr_pack, ATR_LENGTH);
             Encoding.ASCII.GetBytes(loginTT).CopyTo(attr_pack, ATR_LENGTH * 2);

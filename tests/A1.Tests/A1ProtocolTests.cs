@@ -22,7 +22,7 @@ namespace A1.Tests
                 case 10: return new MessageToDriver { Text = "Привет, водитель_1" };
                 case 11: return new SmsAddrConfig { DsptEmailGprs = "disp@example.org", DsptEmailSMS = "sms@ex.org", SmsCentre = "+7901000001", SmsDspt = "89010002", SmsEmailGate = "1234" };
                 case 12: return new PhoneNumberConfig { NumberAccept1 = "+7901000011", NumberAccept2 = "222", NumberAccept3 = "", NumberDspt = "89010004", Name1 = "Иван", Name2 = "Petr_2", Name3 = "N3", NumberSOS = "112" };
-                case 13: return new EventConfig { SpeedChange = 1, CourseBend = 45, Distance1 = 100, Distance2 = 65535, EventMask = Enumerable.Range(1, 32).Select(i => (ushort)(i * 1000)).ToArray(), MinSpeed = 250, Timer1 = 1, Timer2 = 300 };
+                case 13: return new EventConfig { SpeedChange = -5, CourseBend = 45, Distance1 = 100, Distance2 = 65535, EventMask = Enumerable.Range(1, 32).Select(i => (ushort)(i * 1000)).ToArray(), MinSpeed = 250, Timer1 = 1, Timer2 = 300 };
                 case 14: return new UniqueConfig { DispatcherID = "D001", Password = "pass1234", TmpPassword = "tmp" };
                 case 15:
                     var zones = new ZoneConfig();

@@ -32,7 +32,7 @@ namespace Transport.Tests
             PacketAuth auth = Receive<PacketAuth>(new PacketAuth("user1", "secret").AssemblePacket());
             Assert.Equal(new[] { "user1", "secret" }, new[] { auth.Login, auth.Password });
 
-            PacketSendQuery query = Receive<PacketSendQuery>(PacketSendQuery.AssemblePacket("TT01", 100, 5000000000, 7), Packet.ATR_LENGTH * 7);
+            PacketSendQuery query = Receive<PacketSendQuery>(PacketSendQuery.AssemblePacket("TT01", 100, 5000000000, 7));
             Assert.Equal(new object[] { "TT01", 100L, 5000000000L, 7 }, new object[] { query.LoginTT, query.Param1, query.Param2, query.MessageID });
 
             PacketSendCommand cmd = Receive<PacketSendCommand>(new PacketSendCommand().AssemblePacket(9, "TT01", 42, Record));
