@@ -131,6 +131,7 @@ namespace RALRIRO.Tests
         {
             int before = KeyMisses();
             var service = new TestService();
+            Assert.True(service.CanShutdown); // so the system's shutdown reaches OnShutdown
             service.Start();
             for (int i = 0; i < 250 && KeyMisses() == before; i++) Thread.Sleep(20);
             Assert.True(KeyMisses() > before);

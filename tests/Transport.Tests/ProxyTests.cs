@@ -129,10 +129,12 @@ namespace Transport.Tests
         public void RefusingProxyGivesProxyClientException(ProxyType type, string reply)
         {
             int port;
-            Peer(out port, s => { Write(s, Encoding.GetEncoding(28591).GetBytes(reply)); return null; });
+            Task<string> peer = Peer(out port, s => { Write(s, Encoding.GetEncoding(28591).GetBytes(reply)); return null; });
             var client = new ClientSocket();
             Assert.Throws<ProxyClientException>(() =>
                 client.SetupClientConnectionViaProxy(new ProxyCfg("127.0.0.1", port, "bob", "pw", 1), type, "127.0.0.1", 5555));
+            // the refused connection is closed at once, not left to the proxy's 5 s read timeout
+            Assert.True(peer.Wait(2500), "the connection to the refusing proxy was left open");
         }
     }
 }

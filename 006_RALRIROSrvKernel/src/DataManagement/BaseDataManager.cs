@@ -105,8 +105,7 @@ namespace RALRIRO.SrvKernel.DataManagement
 
             bufferDatagGPS = new CacheDataGps();
 
-            // The Interval is never set here, so the Timer default applies.
-            timerFlushData = new System.Timers.Timer();
+            timerFlushData = new System.Timers.Timer(FLUSH_BUFFER_INTERVAL);
             // AutoReset is off, so the timer fires once per Start; FlushDataGpsBuffer starts it
             // again after each flush.
             timerFlushData.AutoReset = false;
@@ -224,16 +223,15 @@ namespace RALRIRO.SrvKernel.DataManagement
 
             lock (syncNewDataGPSObject)
             {
+                // An empty call changes nothing, and a pending timed flush stays pending.
+                if (dataGPS.Length == 0)
+                    return;
+
                 // Stopping the timer on every insert pushes the timed flush back while data keeps
                 // coming in; the flush then happens either when the buffer reaches the size limit
                 // or after a quiet pause.
                 if (timerFlushData.Enabled)
                     timerFlushData.Stop();
-
-                // An empty call still stops a running timer and returns before restarting it, so
-                // pending rows wait until the next insert or a manual flush.
-                if (dataGPS.Length == 0)
-                    return;
 
                 foreach (string item in dataGPS)
                 {

@@ -61,10 +61,7 @@ namespace RALRIRO.SrvKernel.ErrorHandling
             DbExcepionCounter = new ExceptionCounter(MAX_DB_ERROR_ALLOW, ALLOW_DB_ERRORS_TIMEOUT);
             DbExcepionCounter.OverflowEvent += new CommonEventDelegate(OnOverflowDBException);
 
-            // The common counter is given the DB window, ALLOW_DB_ERRORS_TIMEOUT (60 000 ms), not
-            // ALLOW_COMMON_ERRORS_TIMEOUT (600 000 ms). So 50 common errors within one minute
-            // raise the alert.
-            CommonExcepionCounter = new ExceptionCounter(MAX_COMMON_ERROR_ALLOW, ALLOW_DB_ERRORS_TIMEOUT);
+            CommonExcepionCounter = new ExceptionCounter(MAX_COMMON_ERROR_ALLOW, ALLOW_COMMON_ERRORS_TIMEOUT);
             CommonExcepionCounter.OverflowEvent += new CommonEventDelegate(OnOverflowCommonException);
         }
 
@@ -99,7 +96,7 @@ namespace RALRIRO.SrvKernel.ErrorHandling
             if (level == ErrorLevel.ERROR)
             {
                 // DbException subclasses, such as MySqlException, go to the stricter counter: 10
-                // per minute, against 50 for everything else.
+                // per minute, against 50 in ten minutes for everything else.
                 if (ex is DbException)
                 {
                     DbExcepionCounter.Increment();

@@ -67,6 +67,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 		/// </summary>
 		public SrvService()
 		{		
+			InitializeComponent();
 			MsgDispatcher dispatcher = new MsgDispatcher(this.GetType().Name);
 			dispatcher.EventHandleMessage += new HandleMessageDelegate(this.OnHandleMessage);
 			iMsgDispatcher = dispatcher;

@@ -188,8 +188,8 @@ namespace RALRIRO.TDataMngrLib.Communication
                 //
                 if (connected)
                 {
-                    // These handlers are attached only after a successful connect, which is why
-                    // InnerStop detaches them only when connected is true.
+                    // These handlers are attached only after a successful connect; InnerStop
+                    // detaches them in any case (removing a handler never added does nothing).
                     transportLevelMngr.errorOfLevel += transportErrorEvent;
                     transportLevelMngr.сonnectedState += connectStateEvent;                    
                     //
@@ -241,9 +241,9 @@ namespace RALRIRO.TDataMngrLib.Communication
         //+ OK 2014-08-20        
         protected override void InnerStop()
         {
-            // When not connected, the handlers are not detached here, yet the reference is still
-            // cleared, so the old transport object becomes unreachable.
-            if (transportLevelMngr != null && connected)
+            // Also after the connection dropped: the handlers are detached and the socket is
+            // closed before the reference is cleared.
+            if (transportLevelMngr != null)
             {
                 transportLevelMngr.errorOfLevel -= transportErrorEvent;
                 transportLevelMngr.сonnectedState -= connectStateEvent;

@@ -33,20 +33,23 @@ namespace RALRIRO.TDataMngrLib.Communication
         /// Static, so every instance draws its outgoing packet numbers from one shared counter.
         /// </summary>
         private static int numb_packet = 0;
+        private static readonly object numb_packet_lock = new object();
         protected int Numb_packet_out
         {
             get
             {
-                // The wrap check and the increment are separate steps. Two threads can both pass
-                // the check before either resets, so numbers near the limit can still be handed
-                // out once more.
-                if (HandlingOfIncomDataSrv.numb_packet > MAX_PACKET_NAMBER)
+                // The wrap check and the increment are one step under the lock, so no number is
+                // handed out twice near the limit.
+                lock (numb_packet_lock)
                 {
-                    HandlingOfIncomDataSrv.numb_packet = 0;
+                    if (HandlingOfIncomDataSrv.numb_packet > MAX_PACKET_NAMBER)
+                    {
+                        HandlingOfIncomDataSrv.numb_packet = 0;
+                    }
+                    // The first number issued is 1, and after each reset numbering starts again from
+                    // 1.
+                    return Interlocked.Increment(ref HandlingOfIncomDataSrv.numb_packet);
                 }
-                // The first number issued is 1, and after each reset numbering starts again from
-                // 1.
-                return Interlocked.Increment(ref HandlingOfIncomDataSrv.numb_packet);
             }
         }
 
@@ -320,7 +323,7 @@ namespace RALRIRO.TDataMngrLib.Communication
                     if ((bound + 8) < bytes.Length)
                         this.ExtractPacket(conn, bytes, bound);
                     else if (bound != bytes.Length)
-                        conn.incompl_pack.PutBufIncompletePack(bytes, header_pos); 
+                        conn.incompl_pack.PutBufIncompletePack(bytes, bound); 
                 }
                 else
                     conn.incompl_pack.PutBufIncompletePack(bytes, header_pos);

@@ -322,11 +322,14 @@ namespace RALRIRO.TDataMngrLib.DataManagement
         internal ExecutionStatus DeleteLostRegion(int mobitelID, Int64 beginSrvPacketID)
         {
             // This changes only the database; the cached copy has to be removed separately with
-            // RemoveLostRangeInCache. The command comes from a shared cache and is not locked
-            // here.
-            ISrvDbCommand dbCommand = _commandCache.GetDbCommand<TLostDataDelDBCommand>();
-            dbCommand.Init(mobitelID, beginSrvPacketID);
-            return dbCommand.Execute();
+            // RemoveLostRangeInCache. The command comes from a shared cache, so it is set and run
+            // under the lost-data lock.
+            lock (_syncLostDataObject)
+            {
+                ISrvDbCommand dbCommand = _commandCache.GetDbCommand<TLostDataDelDBCommand>();
+                dbCommand.Init(mobitelID, beginSrvPacketID);
+                return dbCommand.Execute();
+            }
         }
         #endregion
 

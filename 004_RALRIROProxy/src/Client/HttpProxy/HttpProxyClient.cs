@@ -37,20 +37,27 @@ namespace RALRIRO.Proxy.Client.HttpProxy
 
 			 */
 
-			//Подключаемся к Http Proxy-серверу.
-			client.Connect(ProxyConfig.Host, ProxyConfig.Port);
-			NetworkStream proxyStream = client.GetStream();
+			try {
+				//Подключаемся к Http Proxy-серверу.
+				client.Connect(ProxyConfig.Host, ProxyConfig.Port);
+				NetworkStream proxyStream = client.GetStream();
 
-			//Отправляем ему команду на подключение (т.е. на создание в свою очередь соединения с указанным узлом).
-			SendConnectToHost(proxyStream);
+				//Отправляем ему команду на подключение (т.е. на создание в свою очередь соединения с указанным узлом).
+				SendConnectToHost(proxyStream);
 
-			//Ожидаем ответа от Proxy-сервера.
-			WaitForResponse(proxyStream);
+				//Ожидаем ответа от Proxy-сервера.
+				WaitForResponse(proxyStream);
  
-			//Обрабатываем ответ Proxy-сервера
-			HandleResponse(proxyStream, client.ReceiveBufferSize);
+				//Обрабатываем ответ Proxy-сервера
+				HandleResponse(proxyStream, client.ReceiveBufferSize);
 
-			return client;
+				return client;
+			}
+			catch {
+				// A failed handshake closes the connection to the proxy.
+				client.Close();
+				throw;
+			}
 		}
 
 		/// <summary>

@@ -28,8 +28,6 @@ namespace RALRIRO.Proxy.Client.Socks4
 		/// <exception cref="T:RALRIRO.Proxy.Exceptions.ProxyClientException">При возникновении ошибок в процессе взаимодействия с сервером.</exception>         
 		protected override TcpClient CreateConnection()
 		{
-			// When the proxy handshake throws, this client is not closed or returned to the
-			// caller.
 			TcpClient client = new TcpClient();
 
 			/*     
@@ -45,21 +43,28 @@ namespace RALRIRO.Proxy.Client.Socks4
 			 *    4.		"Socks4-сервиер" -> Ответ о подключении -> "Клиент".
 			 */
 
-			//Подключаемся к Socks-серверу.
-			client.Connect(ProxyConfig.Host, ProxyConfig.Port);
-			NetworkStream proxyStream = client.GetStream();
+			try {
+				//Подключаемся к Socks-серверу.
+				client.Connect(ProxyConfig.Host, ProxyConfig.Port);
+				NetworkStream proxyStream = client.GetStream();
 
-			//Отправляем Socks-серверу команду на подключение (т.е. на создание в свою очередь соединения с указанным узлом).
-			SendConnectToHost(proxyStream);
+				//Отправляем Socks-серверу команду на подключение (т.е. на создание в свою очередь соединения с указанным узлом).
+				SendConnectToHost(proxyStream);
 
-			//Ожидаем ответа от Socks-сервера.
-			WaitForResponse(proxyStream);
+				//Ожидаем ответа от Socks-сервера.
+				WaitForResponse(proxyStream);
  
-			//Обрабатываем ответ Proxy-сервера
-			HandleResponse(proxyStream);
+				//Обрабатываем ответ Proxy-сервера
+				HandleResponse(proxyStream);
 
-			//Возвращаем готовый к работе объект подключения к узлу.
-			return client;
+				//Возвращаем готовый к работе объект подключения к узлу.
+				return client;
+			}
+			catch {
+				// A failed handshake closes the connection to the proxy.
+				client.Close();
+				throw;
+			}
 		}
 
 		/// <summary>

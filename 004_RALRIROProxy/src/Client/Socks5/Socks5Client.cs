@@ -37,27 +37,34 @@ namespace RALRIRO.Proxy.Client.Socks5
 			 *    3.		"Клиент" -> запрос подключения -> "Socks5-сервер" -> ответ о подключении -> "Клиент".
 			 */
 
-			client.Connect(ProxyConfig.Host, ProxyConfig.Port);
-			NetworkStream proxyStream = client.GetStream();
+			try {
+				client.Connect(ProxyConfig.Host, ProxyConfig.Port);
+				NetworkStream proxyStream = client.GetStream();
 
-			SendAuthenticationMethods(proxyStream);
-			WaitForResponse(proxyStream);
-			AuthenticationMethod method = new AuthenticationMethodResponse(ReadResponse(proxyStream, AuthenticationMethodResponse.RESPONSE_LENGTH)).Decode();
+				SendAuthenticationMethods(proxyStream);
+				WaitForResponse(proxyStream);
+				AuthenticationMethod method = new AuthenticationMethodResponse(ReadResponse(proxyStream, AuthenticationMethodResponse.RESPONSE_LENGTH)).Decode();
 
-			if (method == AuthenticationMethod.UsernamePassword && !string.IsNullOrEmpty(ProxyConfig.Login)) {
-				Authenticate(proxyStream);
+				if (method == AuthenticationMethod.UsernamePassword && !string.IsNullOrEmpty(ProxyConfig.Login)) {
+					Authenticate(proxyStream);
+				}
+				else if (method != AuthenticationMethod.NoAuthenticationRequired) {
+					throw new ProxyClientException(string.Format("Proxy SOCKS5 сервер {0}:{1} не принял предложенные методы аутентификации (ответ: {2}).",
+						ProxyConfig.Host, ProxyConfig.Port, method));
+				}
+
+				byte[] request = new ConnectionRequest(DestinationHost, DestinationPort).Encode();
+				proxyStream.Write(request, 0, request.Length);
+				WaitForResponse(proxyStream);
+				HandleResponse(proxyStream);
+
+				return client;
 			}
-			else if (method != AuthenticationMethod.NoAuthenticationRequired) {
-				throw new ProxyClientException(string.Format("Proxy SOCKS5 сервер {0}:{1} не принял предложенные методы аутентификации (ответ: {2}).",
-					ProxyConfig.Host, ProxyConfig.Port, method));
+			catch {
+				// A failed handshake closes the connection to the proxy.
+				client.Close();
+				throw;
 			}
-
-			byte[] request = new ConnectionRequest(DestinationHost, DestinationPort).Encode();
-			proxyStream.Write(request, 0, request.Length);
-			WaitForResponse(proxyStream);
-			HandleResponse(proxyStream);
-
-			return client;
 		}
 
 		/// <summary>
