@@ -17,12 +17,9 @@ namespace Transport.Tests
         [Fact]
         public void ServerSocketKeepsAliveAndServesClientsAcceptedWithoutAConnectionType()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
             var server = new Listener();
-            Assert.True(server.SetupServerSocket("127.0.0.1", port));
+            Assert.True(server.SetupServerSocket("127.0.0.1", 0));
+            int port = ((IPEndPoint)server.Listening.LocalEndPoint).Port;
             try
             {
                 Assert.True(server.KeepAliveOn());
