@@ -33,7 +33,7 @@ namespace RALRIRO.Sockets
         /// <summary>
         /// statistics message
         /// </summary>
-        public event ConnectedStateEventHandler сonnectedStateMsg;
+        public event ConnectedStateEventHandler connectedStateMsg;
         #endregion
 
         /// <summary>
@@ -67,14 +67,14 @@ namespace RALRIRO.Sockets
         /// </summary>
         protected void OnConnectedStateMsg(bool state, string msg, ConnectionInfo conn)
         {
-            if (сonnectedStateMsg != null)
+            if (connectedStateMsg != null)
             {
                 ConnectedStateEvArg cson = new ConnectedStateEvArg();
                 cson.B_State = state;
                 cson.Message = msg;
                 cson.conn = conn;
                 // Invokes the delegates.
-                сonnectedStateMsg(cson);
+                connectedStateMsg(cson);
             }
         }
 

@@ -52,7 +52,7 @@ namespace OnlineServer
             trackers = TrackerData.Load(dataDir);
             lastPacketId = trackers.Values.SelectMany(t => t.Records.Keys).DefaultIfEmpty(0).Max();
             socket.IncomMessage += OnIncomMessage;
-            socket.сonnectedStateMsg += OnClosed;
+            socket.connectedStateMsg += OnClosed;
             socket.messageError += (s, e) => Log(null, string.Format("socket error ({0}): {1}", e.IPaddress, e.Message.Split('\r', '\n')[0]));
             if (!socket.SetupServerSocket("127.0.0.1", port))
                 throw new InvalidOperationException(string.Format("Cannot listen on 127.0.0.1:{0}.", port));

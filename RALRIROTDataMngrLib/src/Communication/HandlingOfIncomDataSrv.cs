@@ -105,7 +105,7 @@ namespace RALRIRO.TDataMngrLib.Communication
 			this.socket = new ClientSocket();
 
             this.socket.IncomMessage += new IncomingMessageEventHandler(this.EnqueueToParser);
-            this.socket.сonnectedStateMsg += new ConnectedStateEventHandler(this.ConnStateMsg);
+            this.socket.connectedStateMsg += new ConnectedStateEventHandler(this.ConnStateMsg);
             this.socket.messageError += new MessageErrorEventHandler(this.ErrorFromTrLevel);
 		}
 		//=================================================================================================
