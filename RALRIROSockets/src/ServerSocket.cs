@@ -58,7 +58,7 @@ namespace RALRIRO.Sockets
                 IPAddress ipAddress = IPAddress.Parse(ip_address);
                 IPEndPoint localEndPoint = new IPEndPoint(ipAddress, port);
                 //---
-                socket = new Socket((localEndPoint).Address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                socket = new Socket(localEndPoint.Address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 socket.Bind(localEndPoint);
                 // Backlog of 1000 pending connections waiting for accept.
                 socket.Listen(1000);
@@ -99,8 +99,7 @@ namespace RALRIRO.Sockets
             ConnectionInfo connection = null;
             try
             {
-                object infoO = Activator.CreateInstance(t);
-                connection = (ConnectionInfo)infoO;
+                connection = (ConnectionInfo)Activator.CreateInstance(t);
                 //socket for new connection.
                 connection.socket = socket.EndAccept(result);
                 

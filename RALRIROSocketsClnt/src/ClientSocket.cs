@@ -60,7 +60,7 @@ namespace RALRIRO.Sockets.Clnt
             cl_connection.socket = socket;
             // Receiving starts at once in the background, with the connection passed as state to
             // ReceiveCallback.
-            cl_connection.socket.BeginReceive(cl_connection.IncomMsgBuff, 0, (int)cl_connection.IncomMsgBuff.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), cl_connection);
+            cl_connection.socket.BeginReceive(cl_connection.IncomMsgBuff, 0, cl_connection.IncomMsgBuff.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), cl_connection);
         }
 
         private void ValidateEstablishedConnection(string address, int port)
