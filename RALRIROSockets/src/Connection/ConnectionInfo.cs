@@ -79,19 +79,19 @@ namespace RALRIRO.Sockets.Connection
    
         //образованные сообщения
         private Queue<byte[]> qUnpackedMsg = new Queue<byte[]>();
-        private object obj = new object();
+        private object unpackedMsgLocker = new object();
         /// <summary>
         /// Separate lock from the raw-chunk queue, so producing and consuming whole messages does
         /// not block receiving.
         /// </summary>
         public byte[] DeQUnpackedMsg()
         {
-            lock (obj) return qUnpackedMsg.Count > 0 ? qUnpackedMsg.Dequeue() : null;
+            lock (unpackedMsgLocker) return qUnpackedMsg.Count > 0 ? qUnpackedMsg.Dequeue() : null;
         }
 
         public void EnQUnpackedMsg(byte[] bytes)
         {
-            lock (obj) qUnpackedMsg.Enqueue(bytes);
+            lock (unpackedMsgLocker) qUnpackedMsg.Enqueue(bytes);
         }
 
         // Время прихода последнего пакета
