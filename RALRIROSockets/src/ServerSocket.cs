@@ -38,11 +38,11 @@ namespace RALRIRO.Sockets
         /// Passes the connection type as state; AsyncAcceptCallback casts it to Type and
         /// instantiates it.
         /// </summary>
-        public void AsynchronousAcceptConnections(Type t)
+        public void AsynchronousAcceptConnections(Type connectionType)
         {
             try
             {
-                iptr = socket.BeginAccept(new AsyncCallback(AsyncAcceptCallback), t);
+                iptr = socket.BeginAccept(new AsyncCallback(AsyncAcceptCallback), connectionType);
             }
             catch (Exception ex)
             {
@@ -52,7 +52,7 @@ namespace RALRIRO.Sockets
 
         public bool SetupServerSocket(string ip_address, int port)
         {
-            bool b = false;
+            bool listening = false;
             try
             {
                 IPAddress ipAddress = IPAddress.Parse(ip_address);
@@ -62,13 +62,13 @@ namespace RALRIRO.Sockets
                 socket.Bind(localEndPoint);
                 // Backlog of 1000 pending connections waiting for accept.
                 socket.Listen(1000);
-                b = true;
+                listening = true;
             }
             catch (Exception exp)
             {
                 SendErrMessage(null, exp);
             }
-            return b;
+            return listening;
         }
 
         /// <summary>
@@ -94,12 +94,12 @@ namespace RALRIRO.Sockets
         {
             // State must be a Type deriving from ConnectionInfo with a public parameterless
             // constructor.
-            Type t = (Type)result.AsyncState;
+            Type connectionType = (Type)result.AsyncState;
             //---
             ConnectionInfo connection = null;
             try
             {
-                connection = (ConnectionInfo)Activator.CreateInstance(t);
+                connection = (ConnectionInfo)Activator.CreateInstance(connectionType);
                 //socket for new connection.
                 connection.socket = socket.EndAccept(result);
                 
@@ -137,7 +137,7 @@ namespace RALRIRO.Sockets
                 // succeeded or failed.
                 if (!bEndOfAcceptConn)
                 {
-                    socket.BeginAccept(new AsyncCallback(AsyncAcceptCallback), t);
+                    socket.BeginAccept(new AsyncCallback(AsyncAcceptCallback), connectionType);
                 }
                 else
                 {
