@@ -5,7 +5,7 @@ namespace RALRIRO.Sockets
     /// <summary>
     /// Getting message
     /// </summary>
-    public delegate void IncomingMessageEventHandler(object obj, ConnectionInfo e);
+    public delegate void IncomingMessageEventHandler(object sender, ConnectionInfo e);
     /// <summary>
     /// Messag processed
     /// </summary>
