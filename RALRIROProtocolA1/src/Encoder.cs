@@ -67,7 +67,7 @@ namespace RALRIRO.Protocol.A1
       Array.Copy(Level1Converter.Encode8BitTo6(level3Command), 0, result, 8, 136);
       // The CRC is computed after the payload is copied and before slot 7 is set, so slot 7 is 0
       // during the calculation. Swapping this line with the copy above changes the checksum.
-      result[7] = Level1Converter.ValueToSymbol(Convert.ToByte(Util.CalculateLevel1CRC(result, 0, 136)));
+      result[7] = Level1Converter.ValueToSymbol(Util.CalculateLevel1CRC(result, 0, 136));
       return result;
     }
 
