@@ -133,51 +133,51 @@ namespace RALRIRO.Protocol.A1
             {
                 // Most configurations accept both a request id and the matching answer id (for
                 // example 21 and 41) and decode them with the same layout.
-                case 21:
-                case 41:
+                case (byte)CommandDescriptor.SetSmsNumbersAnswer:
+                case (byte)CommandDescriptor.SetSmsNumbersAnswerError:
                     result = GetSmsAddrConfig(xData);
                     break;
-                case 22:
-                case 42:
+                case (byte)CommandDescriptor.SetCallingNumbersAnswer:
+                case (byte)CommandDescriptor.SetCallingNumbersAnswerError:
                     result = GetPhoneNumberConfig(xData);
                     break;
-                case 23:
-                case 43:
+                case (byte)CommandDescriptor.SetEventsNumbersAnswer:
+                case (byte)CommandDescriptor.SetEventsNumbersAnswerError:
                     result = GetEventConfig(xData);
                     break;
-                case 24:
-                case 44:
+                case (byte)CommandDescriptor.SetUniquesAnswer:
+                case (byte)CommandDescriptor.SetUniquesAnswerError:
                     result = GetUniqueConfig(xData);
                     break;
-                case 27:
-                case 47:
+                case (byte)CommandDescriptor.SetPredefinedIdsAnswer:
+                case (byte)CommandDescriptor.SetPredefinedIdsAnswerError:
                     result = GetIdConfig(xData);
                     break;
-                case 25:
+                case (byte)CommandDescriptor.SetZonesStateAnswer:
                     result = GetZoneConfigConfirm(xData);
                     break;
-                case 46:
-                case 49:
+                case (byte)CommandDescriptor.DataGpsAnswer:
+                case (byte)CommandDescriptor.DataAnswer:
                     result = GetDataGps(xData);
                     break;
-                case 60:
-                case 80:
+                case (byte)CommandDescriptor.SetGprsBaseAnswer:
+                case (byte)CommandDescriptor.SetGprsBaseAnswerError:
                     result = GetGprsBaseConfig(xData);
                     break;
-                case 61:
-                case 81:
+                case (byte)CommandDescriptor.SetGprsEmailAnswer:
+                case (byte)CommandDescriptor.SetGprsEmailAnswerError:
                     result = GetGprsEmailConfig(xData);
                     break;
-                case 63:
-                case 83:
+                case (byte)CommandDescriptor.SetGprsFtpAnswer:
+                case (byte)CommandDescriptor.SetGprsFtpAnswerError:
                     result = GetGprsFtpConfig(xData);
                     break;
-                case 62:
-                case 82:
+                case (byte)CommandDescriptor.SetGprsSocketAnswer:
+                case (byte)CommandDescriptor.SetGprsSocketAnswerError:
                     result = GetGprsSocketConfig(xData);
                     break;
-                case 64:
-                case 84:
+                case (byte)CommandDescriptor.SetGprsProvidersAnswer:
+                case (byte)CommandDescriptor.SetGprsProvidersAnswerError:
                     result = GetGprsProviderConfig(xData);
                     break;
                 default:
