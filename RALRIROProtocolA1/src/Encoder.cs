@@ -1,6 +1,5 @@
 using System;
 
-using RALRIRO.Protocol.A1.Domain;
 using RALRIRO.Protocol.A1.Entity;
 using RALRIRO.Protocol.A1.Error;
 
