@@ -26,7 +26,7 @@ namespace RALRIRO.Protocol.Online
         /// <summary>
         /// Непечатный символ для символьных строк передаваемых как часть пакета
         /// </summary>
-        public static readonly byte[] NUL_SIMB = { (byte)0 };
+        public static readonly byte[] NUL_SIMB = { 0 };
 
 #region Attributes
         /// <summary>
@@ -233,7 +233,7 @@ namespace RALRIRO.Protocol.Online
                         id=attributesPack[j];
                         for (int k = 0; k < id.Length; k++) // сравнение известного пакета с проверяемым
                         {
-                            if (bs[i + k] == ( byte )id[ k ])
+                            if (bs[i + k] == id[ k ])
                             {
                                 flag = true;
                             }
@@ -271,7 +271,7 @@ namespace RALRIRO.Protocol.Online
             {                
                 for (int k = 0; k < bd.Length; k++) // сравнение известного пакета с проверяемым
                 {
-                    if (bs[i + k] == (byte)bd[k])
+                    if (bs[i + k] == bd[k])
                     {
                         flag = true;
                     }
@@ -305,7 +305,7 @@ namespace RALRIRO.Protocol.Online
             {
                 for (int k = 0; k < bd.Length; k++) // сравнение известного пакета с проверяемым
                 {
-                    if (bs[i + k] == (byte)bd[k])
+                    if (bs[i + k] == bd[k])
                     {
                         flag = true;
                     }
