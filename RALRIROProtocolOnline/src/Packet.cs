@@ -217,9 +217,8 @@ namespace RALRIRO.Protocol.Online
         {
             lock (locker)
             {
-                int count = Packet.attributesPack.Count;
                 byte[] id = new byte[ATR_LENGTH];
-                bool flag = false;
+                bool matched = false;
 
                 if (bs.Length < id.Length) 
                 {
@@ -235,15 +234,15 @@ namespace RALRIRO.Protocol.Online
                         {
                             if (bs[i + k] == id[ k ])
                             {
-                                flag = true;
+                                matched = true;
                             }
                             else
                             {
-                                flag = false;
+                                matched = false;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (matched)
                         {
                             head_pos = i;                       
                             return id;
@@ -261,8 +260,7 @@ namespace RALRIRO.Protocol.Online
         /// </summary>
         internal int FindBytes(byte[] bs,byte[] bd,int start_pos)
         {
-            int pos = -1;
-            bool flag = false;
+            bool matched = false;
             if (bs.Length < bd.Length)
             {
                 return -1;
@@ -273,20 +271,20 @@ namespace RALRIRO.Protocol.Online
                 {
                     if (bs[i + k] == bd[k])
                     {
-                        flag = true;
+                        matched = true;
                     }
                     else
                     {
-                        flag = false;
+                        matched = false;
                         break;
                     }
                 }
-                if (flag)
+                if (matched)
                 {
                     return i;                    
                 }                
             }
-            return pos;
+            return -1;
         }
         /// <summary>
         /// Фунции поиска байтов в байтовом массиве.
@@ -295,8 +293,7 @@ namespace RALRIRO.Protocol.Online
         /// </summary>
         internal int FindBytes(byte[] bs, byte[] bd)
         {
-            int pos = -1;
-            bool flag = false;
+            bool matched = false;
             if (bs.Length < bd.Length)
             {
                 return -1;
@@ -307,20 +304,20 @@ namespace RALRIRO.Protocol.Online
                 {
                     if (bs[i + k] == bd[k])
                     {
-                        flag = true;
+                        matched = true;
                     }
                     else
                     {
-                        flag = false;
+                        matched = false;
                         break;
                     }
                 }
-                if (flag)
+                if (matched)
                 {
                     return i;
                 }
             }
-            return pos;
+            return -1;
         }
 
         /// <summary>
