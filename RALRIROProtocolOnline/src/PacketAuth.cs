@@ -96,11 +96,10 @@ namespace RALRIRO.Protocol.Online
                 // проверка полноты полученного пакета
                 if (header_pos + pack_len <= incomPack.Length)
                 {
-                    int pos = 0;
-                    pos = this.FindBytes(incomPack, NUL_SIMB, ATR_LENGTH * 2 + header_pos);
-                    this.login = Encoding.ASCII.GetString(incomPack, ATR_LENGTH * 2 + header_pos, pos - (ATR_LENGTH * 2 + header_pos));
-                    int pos_temp = this.FindBytes(incomPack, NUL_SIMB, pos + NUL_SIMB.Length);
-                    this.password = Encoding.ASCII.GetString(incomPack, pos + NUL_SIMB.Length, pos_temp - (pos + NUL_SIMB.Length));
+                    int login_end = this.FindBytes(incomPack, NUL_SIMB, ATR_LENGTH * 2 + header_pos);
+                    this.login = Encoding.ASCII.GetString(incomPack, ATR_LENGTH * 2 + header_pos, login_end - (ATR_LENGTH * 2 + header_pos));
+                    int pass_end = this.FindBytes(incomPack, NUL_SIMB, login_end + NUL_SIMB.Length);
+                    this.password = Encoding.ASCII.GetString(incomPack, login_end + NUL_SIMB.Length, pass_end - (login_end + NUL_SIMB.Length));
                 }
                 return pack_len;
             }
