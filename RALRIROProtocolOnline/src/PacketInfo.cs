@@ -82,8 +82,8 @@ namespace RALRIRO.Protocol.Online
                     throw new ArgumentOutOfRangeException("Не задан список lstNewBin");
                 using (MemoryStream stm = new MemoryStream())
                 {
-                    BinaryFormatter b = new BinaryFormatter();
-                    b.Serialize(stm, this.lstNewBin);
+                    BinaryFormatter binForm = new BinaryFormatter();
+                    binForm.Serialize(stm, this.lstNewBin);
                     byte[] tmpBuff = stm.GetBuffer();
                     inf_struct = new byte[stm.Length];
                     Array.Copy(tmpBuff, 0, inf_struct, 0, inf_struct.Length);
