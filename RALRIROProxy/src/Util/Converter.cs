@@ -45,13 +45,13 @@ namespace RALRIRO.Proxy.Util
 				throw new ArgumentNullException("host");
 			}
 
-			IPAddress iPAddress;
-			if (!IPAddress.TryParse(host, out iPAddress)) {
+			IPAddress address;
+			if (!IPAddress.TryParse(host, out address)) {
 				//Значит задан адрес в виде доменного имени,необходимо выполнить DNS-разрешение.
 				try {
 					// Any exception from the converter is wrapped, which is what lets Socks4a fall
 					// back on a failed lookup.
-					iPAddress = converter.Convert(host);
+					address = converter.Convert(host);
 				}
 				catch (Exception ex) {
 					throw new ProxyClientException(string.Format("Ошибка DNS-разрешения имени хоста {0}.", host), ex);
@@ -60,7 +60,7 @@ namespace RALRIRO.Proxy.Util
 
 			// Returns 16 bytes for IPv6; callers that expect IPv4 must make sure the address
 			// family fits.
-			return iPAddress.GetAddressBytes();
+			return address.GetAddressBytes();
 		}
 	}
 }

@@ -51,8 +51,8 @@ namespace RALRIRO.Proxy.Client.Socks5
 		/// </summary>
 		private AddressType GetHostAddressType(string host)
 		{
-			IPAddress iPAddress;
-			bool parsed = IPAddress.TryParse(host, out iPAddress);
+			IPAddress address;
+			bool parsed = IPAddress.TryParse(host, out address);
 
 			// Any string that does not parse as an IP literal goes to the server as a domain name
 			// and is not resolved locally.
@@ -60,7 +60,7 @@ namespace RALRIRO.Proxy.Client.Socks5
 				return AddressType.DomainName;
 			}
 
-			switch (iPAddress.AddressFamily) {
+			switch (address.AddressFamily) {
 				case AddressFamily.InterNetwork :
 					return AddressType.IPv4;
 
@@ -68,7 +68,7 @@ namespace RALRIRO.Proxy.Client.Socks5
 					return AddressType.IPv6;
 
 				default : {
-					throw new ProxyClientException(string.Format("Тип адреса {0} хоста {1} не поддерживается.\r\nПоддерживаются только InterNetwork (IPv4) и InterNetworkV6 (IPv6).", iPAddress.AddressFamily, host));
+					throw new ProxyClientException(string.Format("Тип адреса {0} хоста {1} не поддерживается.\r\nПоддерживаются только InterNetwork (IPv4) и InterNetworkV6 (IPv6).", address.AddressFamily, host));
 				}
 			}
 		}
