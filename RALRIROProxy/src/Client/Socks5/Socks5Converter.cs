@@ -52,11 +52,10 @@ namespace RALRIRO.Proxy.Client.Socks5
 		private AddressType GetHostAddressType(string host)
 		{
 			IPAddress address;
-			bool parsed = IPAddress.TryParse(host, out address);
 
 			// Any string that does not parse as an IP literal goes to the server as a domain name
 			// and is not resolved locally.
-			if (!parsed) {
+			if (!IPAddress.TryParse(host, out address)) {
 				return AddressType.DomainName;
 			}
 
