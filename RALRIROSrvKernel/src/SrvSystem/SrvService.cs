@@ -354,7 +354,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 			ShowException(message, false);
 		}
 
-		private void ShowException(String message, Boolean asyncMоde)
+		private void ShowException(String message, Boolean asyncMode)
 		{
 			String messageToShow = String.Format("Критическая ошибка! {0}", message);
 
@@ -364,7 +364,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 
 			ErrorHandler.Handle(new ApplicationException(message));
 
-			if (asyncMоde)
+			if (asyncMode)
 			{
 				// Fire and forget: the box cannot block a service thread, and ServiceNotification
 				// lets it appear from a service with no desktop.
