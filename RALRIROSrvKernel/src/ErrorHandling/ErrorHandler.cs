@@ -84,7 +84,7 @@ namespace RALRIRO.SrvKernel.ErrorHandling
             // Null is rejected before any logging, so a null exception never reaches the counters.
             if (ex == null)
             {
-                throw new ArgumentNullException("ex", "Srv_21. В метод Handle объекта ErrorHandler не передан параметр исключение(Exception).");
+                throw new ArgumentNullException("ex", AppError.ERROR_HANDLER_NULL_HANDLE);
             }
 
             // Every level is logged and added to the error list, but only ERROR level feeds the
@@ -150,7 +150,7 @@ namespace RALRIRO.SrvKernel.ErrorHandling
         private static void OnOverflowDBException(object sender, EventArgsEx args)
         {
             String message = String.Format(
-                            @"Srv_22. Количество ошибок типа {0} превысило допустимое значение {1}.",
+                            AppError.ERROR_OVERFLOW_EX_COUNT,
                             typeof(DbException).Name,
                             Convert.ToString(MAX_DB_ERROR_ALLOW));
             Logger.Write(message);
@@ -169,7 +169,7 @@ namespace RALRIRO.SrvKernel.ErrorHandling
         private static void OnOverflowCommonException(object sender, EventArgsEx args)
         {
             String message = String.Format(
-                            @"Srv_22. Количество ошибок типа {0} превысило допустимое значение {1}.",
+                            AppError.ERROR_OVERFLOW_EX_COUNT,
                             typeof(Exception).Name,
                             Convert.ToString(MAX_COMMON_ERROR_ALLOW));
             Logger.Write(message);

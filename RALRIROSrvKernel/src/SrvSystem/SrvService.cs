@@ -143,7 +143,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 
 		protected virtual int GetLogLevel()
 		{
-			throw new Exception(String.Format("Srv_1. Метод {0} класса {1} должен быть перекрыт в потомках. Не следует вызывать его напрямую.", "GetLogLevel", "SrvService"));
+			throw new Exception(String.Format(AppError.NOT_IMPLEMENTED, "GetLogLevel", "SrvService"));
 		}
 
 		#region Алгоритм поиска DC
@@ -270,7 +270,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 
 		protected virtual IMainController CreateMainController()
 		{
-			throw new Exception(String.Format("Srv_1. Метод {0} класса {1} должен быть перекрыт в потомках. Не следует вызывать его напрямую.", "CreateMainController", "SrvService"));
+			throw new Exception(String.Format(AppError.NOT_IMPLEMENTED, "CreateMainController", "SrvService"));
 		}
 		#endregion
 
@@ -444,7 +444,7 @@ namespace RALRIRO.SrvKernel.SrvSystem
 			// instead of restarting it.
 			if (mainController.State == ServiceState.Start)
 			{
-				mainController.HandleException(new ApplicationException("Srv_132. Невозможно запустить сервер см. лог-файл."));
+				mainController.HandleException(new ApplicationException(AppError.MAINCTRL_START_FAILURE));
 				this.Stop();
 				return;
 			}

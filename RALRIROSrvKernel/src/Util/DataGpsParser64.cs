@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using RALRIRO.SrvKernel.ErrorHandling;
 using RALRIRO.SrvKernel.Logging;
 
 namespace RALRIRO.SrvKernel.Util
@@ -22,7 +23,7 @@ namespace RALRIRO.SrvKernel.Util
                 if (packet.Length != 64)
                 {
                     throw new ArgumentOutOfRangeException("byte[] PacketToParse",
-                        string.Format("Srv_86. Длина параметра-массива метода {0} класса {1} не соответсвует ожиданиям. Ожидалось {2} байт, передано {3} байт.",
+                        string.Format(AppError.PARSING_UNEXPECTED_LENGTH_ARRAY,
                         "GetDataGpsRow", "DataGpsParser", Convert.ToString(64), Convert.ToString(packet.Length)));
                 }
 
