@@ -191,7 +191,7 @@ namespace RALRIRO.TDataMngrLib.Communication
                     // These handlers are attached only after a successful connect; InnerStop
                     // detaches them in any case (removing a handler never added does nothing).
                     transportLevelMngr.errorOfLevel += transportErrorEvent;
-                    transportLevelMngr.сonnectedState += connectStateEvent;                    
+                    transportLevelMngr.connectedState += connectStateEvent;                    
                     //
                     RepositOfStat.ConnectionCount++;
                 }
@@ -246,7 +246,7 @@ namespace RALRIRO.TDataMngrLib.Communication
             if (transportLevelMngr != null)
             {
                 transportLevelMngr.errorOfLevel -= transportErrorEvent;
-                transportLevelMngr.сonnectedState -= connectStateEvent;
+                transportLevelMngr.connectedState -= connectStateEvent;
                 transportLevelMngr.packFromSrv -= incomPacketFromSrvEvent;
                 //
                 transportErrorEvent = null;

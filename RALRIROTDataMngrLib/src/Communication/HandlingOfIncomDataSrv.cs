@@ -74,7 +74,7 @@ namespace RALRIRO.TDataMngrLib.Communication
 		/// <summary>
 		/// Событие изменения состояния соединения.
 		/// </summary>
-		public event ConnectedStateEventHandler сonnectedState
+		public event ConnectedStateEventHandler connectedState
 		{
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add { this.connectedStateHandler += value; }
