@@ -31,26 +31,26 @@ namespace RALRIRO.TDataMngrLib.DataManagement.Cache
             }
             return lst;
         }
-        internal void AddRow(MobitelCfg сonfig)
+        internal void AddRow(MobitelCfg config)
         {
             // Old entries under either key are dropped first, so re-adding a config replaces it
             // instead of throwing on a duplicate key.
-            if (mobitelsCfgMobIdKey.ContainsKey(сonfig.MobitelID))
+            if (mobitelsCfgMobIdKey.ContainsKey(config.MobitelID))
             {
                 // If a mobitel's device id changes, the entry under the old device id stays in
                 // mobitelsCfgDevIdKey.
-                mobitelsCfgMobIdKey.Remove(сonfig.MobitelID); 
+                mobitelsCfgMobIdKey.Remove(config.MobitelID); 
             }
-            if(mobitelsCfgDevIdKey.ContainsKey(сonfig.DevIdShort))
+            if(mobitelsCfgDevIdKey.ContainsKey(config.DevIdShort))
             {
-                mobitelsCfgDevIdKey.Remove(сonfig.DevIdShort);
+                mobitelsCfgDevIdKey.Remove(config.DevIdShort);
             }
             // A config with an empty device id ends up in neither dictionary, which removes it
             // from the cache.
-            if (сonfig.DevIdShort != "")
+            if (config.DevIdShort != "")
             {
-                mobitelsCfgMobIdKey.Add(сonfig.MobitelID, сonfig.DevIdShort);
-                mobitelsCfgDevIdKey.Add(сonfig.DevIdShort, сonfig);
+                mobitelsCfgMobIdKey.Add(config.MobitelID, config.DevIdShort);
+                mobitelsCfgDevIdKey.Add(config.DevIdShort, config);
             }
         }
         internal void RemoveRow(int mobitelID)
