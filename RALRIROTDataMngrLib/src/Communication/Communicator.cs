@@ -184,7 +184,7 @@ namespace RALRIRO.TDataMngrLib.Communication
                 // the packet handler that the connect calls below use.
                 base.Start();
                 //
-                connected = TSettings.ProxyEnabled ? connected = ConnectViaProxy() : connected = ConnectDirectly();
+                connected = TSettings.ProxyEnabled ? ConnectViaProxy() : ConnectDirectly();
                 //
                 if (connected)
                 {
