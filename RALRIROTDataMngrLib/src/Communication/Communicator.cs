@@ -349,7 +349,7 @@ namespace RALRIRO.TDataMngrLib.Communication
         {
             // Error 10054 (connection reset by peer) is not logged as an error, but it still
             // counts as a disconnect below.
-            if (ex.ErrorCode != 10054)
+            if (ex.ErrorCode != (int)SocketError.ConnectionReset)
             { 
                 ErrorHandler.Handle(new ApplicationException(string.Format("Srv_102. Внутренняя ошибка транспортного уровня: \r\n {0}.\r\n IpAddress: {1}.", ex.Message, ex.IPaddress)));  
             }
