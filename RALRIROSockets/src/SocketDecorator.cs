@@ -131,7 +131,7 @@ namespace RALRIRO.Sockets
             {
                 // 10054 is a reset by the peer; other socket errors are only reported and the
                 // receive loop is not restarted.
-                if (exS.ErrorCode == 10054)
+                if (exS.ErrorCode == (int)SocketError.ConnectionReset)
                 {
                     CloseSocket(connection);
                 }
@@ -262,7 +262,7 @@ namespace RALRIRO.Sockets
             }
             catch (SocketException ex)
             {
-                if (ex.NativeErrorCode.Equals(10035))
+                if (ex.NativeErrorCode.Equals((int)SocketError.WouldBlock))
                 {
                     bSend = true;
                 }
