@@ -185,8 +185,9 @@ namespace RALRIRO.Tests
             using (var rig = new Rig(trackers, beforeStart: () => TestDb.Exec("INSERT INTO DataGpsLastPacket (Mobitel_ID, LastPacketID) VALUES (7, 8)")))
             {
                 Rig.Until(() => rig.ServerLog.Contains("(online records of tracker T001)"), "the acknowledgement");
+                // The unregistered tracker's records may be handled after T001's are acknowledged.
+                Rig.Until(() => rig.Log.Contains("TDM_8"), "TDM_8 for the unregistered tracker");
                 Assert.Equal("7,8", TestDb.Scalar("SELECT GROUP_CONCAT(SrvPacketID ORDER BY SrvPacketID) FROM DataGps"));
-                Assert.Contains("TDM_8", rig.Log);
                 Assert.Contains("(идентификатор T999)", rig.Log);
                 Assert.DoesNotContain("PacketSendQuery", rig.ServerLog);
             }
