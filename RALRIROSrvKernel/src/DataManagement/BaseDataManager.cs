@@ -39,7 +39,7 @@ namespace RALRIRO.SrvKernel.DataManagement
         protected ICommandCache _commandCache;
         protected volatile string connectionString;
         /// <summary>
-        /// Written by PossibleToСonnect and read without a lock by the flush path; it stays false
+        /// Written by PossibleToConnect and read without a lock by the flush path; it stays false
         /// until the first check, so nothing is flushed before a connection has been checked.
         /// </summary>
         private volatile bool connectAvailable;
@@ -135,7 +135,7 @@ namespace RALRIRO.SrvKernel.DataManagement
         /// Проверка доступности базы данных
         /// </summary>
         /// <returns></returns>
-        public bool PossibleToСonnect()
+        public bool PossibleToConnect()
         {
             lock (syncObject)
             {
@@ -173,7 +173,7 @@ namespace RALRIRO.SrvKernel.DataManagement
         {
             bool isConnect = true;
 
-            if (!PossibleToСonnect())
+            if (!PossibleToConnect())
             {
                 isConnect = false;
                 ErrorHandle(new ApplicationException(string.Format("Srv_45. Невозможно подключиться к базе данных. Строка подключения: {0}", GetConnectionStringForLog())));

@@ -52,7 +52,7 @@ namespace RALRIRO.TDataMngrLib.DataManagement
         public bool TryToConnect()
         {
             // This method only forwards to the base connectivity check.
-            return PossibleToСonnect();
+            return PossibleToConnect();
         }
         #endregion
         #region Internal methods
