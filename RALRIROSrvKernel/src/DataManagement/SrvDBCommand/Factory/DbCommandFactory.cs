@@ -21,9 +21,9 @@ namespace RALRIRO.SrvKernel.DataManagement.SrvDBCommand.Factory
 		{
 		}
 
-		public DbCommandFactory(string сonnectionString)
+		public DbCommandFactory(string connectionString)
 		{
-			_connectionString = сonnectionString;
+			_connectionString = connectionString;
 		}
 
 		#endregion
