@@ -439,10 +439,10 @@ namespace RALRIRO.SrvKernel.A1Handler
             return msgs;
         }
 
-        OutgoingMsg CreateOutgoingMsg(Int32 мessageId, CommonDescription message)
+        OutgoingMsg CreateOutgoingMsg(Int32 messageId, CommonDescription message)
         {
             OutgoingMsg outMsg = new OutgoingMsg();
-            outMsg.MessageId = мessageId;
+            outMsg.MessageId = messageId;
             outMsg.Message = message;
 
             return outMsg;
