@@ -221,7 +221,7 @@ namespace RALRIRO.SrvKernel.A1Handler
         {
             List<OutgoingMsg> msgs = new List<OutgoingMsg>();
             
-            // The numbers in this switch are database command codes. Set commands (10–17, 50–54)
+            // The cases in this switch are database command codes. Set commands (10–17, 50–54)
             // need a payload row and are skipped when it cannot be read; get commands (3x, 7x)
             // carry no payload and are always added.
             foreach (var newMsg in dataManager.GetNewMessages(mobitelId, shortId))
@@ -231,7 +231,7 @@ namespace RALRIRO.SrvKernel.A1Handler
                     switch (newMsg.CommandID)
                     {
                         // Send config.
-                        case 11:
+                        case (int)CommandDescriptor.SMSConfigSet:
                         {
                             var msg = FillSmsConfigSet(newMsg);
                             // A null result means the payload could not be loaded; the message is
@@ -243,13 +243,13 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get config.
-                        case 31:
+                        case (int)CommandDescriptor.SMSConfigQuery:
                         {
                             msgs.Add(FillSmsConfigQuery(newMsg));
                         }
                             break;
                         // Send config.
-                        case 12:
+                        case (int)CommandDescriptor.PhoneConfigSet:
                         {
                             var msg = FillPhoneConfigSet(newMsg);
                             if (msg != null)
@@ -259,13 +259,13 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get config.
-                        case 32:
+                        case (int)CommandDescriptor.PhoneConfigQuery:
                         {
                             msgs.Add(FillPhoneConfigQuery(newMsg));
                         }
                             break;
                         // Send config.
-                        case 13:
+                        case (int)CommandDescriptor.EventConfigSet:
                         {
                             var msg = FillEventConfigSet(newMsg);
                             if (msg != null)
@@ -275,13 +275,13 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get config.
-                        case 33:
+                        case (int)CommandDescriptor.EventConfigQuery:
                         {
                             msgs.Add(FillEventConfigQuery(newMsg));
                         }
                             break;
                         // Send config.
-                        case 14:
+                        case (int)CommandDescriptor.UniqueConfigSet:
                         {
                             var msg = FillUniqueConfigSet(newMsg);
                             if (msg != null)
@@ -291,13 +291,13 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get config.
-                        case 34:
+                        case (int)CommandDescriptor.UniqueConfigQuery:
                         {
                             msgs.Add(FillUniqueConfigQuery(newMsg));
                         }
                             break;
                         // Send config.
-                        case 17:
+                        case (int)CommandDescriptor.IdConfigSet:
                         {
                             var msg = FillIdConfigSet(newMsg);
                             if (msg != null)
@@ -307,13 +307,13 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get config.
-                        case 37:
+                        case (int)CommandDescriptor.IdConfigQuery:
                         {
                             msgs.Add(FillIdConfigQuery(newMsg));
                         }
                             break;
                         // Send message to driver.
-                        case 10:
+                        case (int)CommandDescriptor.MessageToDriver:
                         {
                             var msg = FillMessageToDriver(newMsg);
                             if (msg != null)
@@ -323,7 +323,7 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Send config.
-                        case 15:
+                        case (int)CommandDescriptor.ZoneConfigSet:
                         {
                             var msg = FillZoneConfigSet(newMsg);
                             if (msg != null)
@@ -333,7 +333,7 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get data.
-                        case 36:
+                        case (int)CommandDescriptor.DataGpsQuery:
                         {
                             var msg = FillDataGpsQuery(newMsg);
                             if (msg != null)
@@ -343,7 +343,7 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Send config.
-                        case 50:
+                        case (int)CommandDescriptor.GprsBaseConfigSet:
                         {
                             var msg = FillGprsBaseConfigSet(newMsg);
                             if (msg != null)
@@ -353,13 +353,13 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get config.
-                        case 70:
+                        case (int)CommandDescriptor.GprsBaseConfigQuery:
                         {
                             msgs.Add(FillGprsBaseConfigQuery(newMsg));
                         }
                             break;
                         // Send config.
-                        case 51:
+                        case (int)CommandDescriptor.GprsEmailConfigSet:
                         {
                             var msg = FillGprsEmailConfigSet(newMsg);
                             if (msg != null)
@@ -369,13 +369,13 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get config.
-                        case 71:
+                        case (int)CommandDescriptor.GprsEmailConfigQuery:
                         {
                             msgs.Add(FillGprsEmailConfigQuery(newMsg));
                         }
                             break;
                         // Send config.
-                        case 54:
+                        case (int)CommandDescriptor.GprsProviderConfigSet:
                         {
                             var msg = FillGprsProviderConfigSet(newMsg);
                             if (msg != null)
@@ -385,13 +385,13 @@ namespace RALRIRO.SrvKernel.A1Handler
                         }
                             break;
                         // Get config.
-                        case 74:
+                        case (int)CommandDescriptor.GprsProviderConfigQuery:
                         {
                             msgs.Add(FillGprsProviderConfigQuery(newMsg));
                         }
                             break;
                         // Send config.
-                        case 53:
+                        case (int)CommandDescriptor.GprsFtpConfigSet:
                         {
                             // Unsupported codes throw inside the try block, so the message is
                             // flagged through SetMessageErrorCfg and not retried endlessly as new.
@@ -400,21 +400,21 @@ namespace RALRIRO.SrvKernel.A1Handler
                                 "Srv_174", "Установка параметров GPRS FTP"));
                         }
                         // Get config.
-                        case 73:
+                        case (int)CommandDescriptor.GprsFtpConfigQuery:
                         {
                             throw new NotImplementedException(
                                 string.Format("{0}. Формирование сообщения {1} для телетрека (протокол A1) не поддерживается в текущей версии.",
                                 "Srv_174", "Запрос параметров GPRS FTP"));
                         }
                         // Send config.
-                        case 52:
+                        case (int)CommandDescriptor.GprsSocketConfigSet:
                         {
                             throw new NotImplementedException(
                                 string.Format("{0}. Формирование сообщения {1} для телетрека (протокол A1) не поддерживается в текущей версии.",
                                 "Srv_174", "Установка параметров GPRS Socket"));
                         }
                         // Get config.
-                        case 72:
+                        case (int)CommandDescriptor.GprsSocketConfigQuery:
                         {
                             throw new NotImplementedException(
                                 string.Format("{0}. Формирование сообщения {1} для телетрека (протокол A1) не поддерживается в текущей версии.",
