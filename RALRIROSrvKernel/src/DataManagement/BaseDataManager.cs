@@ -1217,7 +1217,7 @@ namespace RALRIRO.SrvKernel.DataManagement
                                 value = reader.GetInt32("WhatSend");
                                 // Unlike the other fields, a negative WhatSend turns into the
                                 // fixed mask 0x03FF, not 0.
-                                query.WhatSend = value < 0 ? (uint) 0x03FF : (uint) value;
+                                query.WhatSend = value < 0 ? 0x03FF : (uint) value;
                             }
 
 
