@@ -293,31 +293,7 @@ namespace RALRIRO.Protocol.Online
         /// </summary>
         internal int FindBytes(byte[] bs, byte[] bd)
         {
-            bool matched = false;
-            if (bs.Length < bd.Length)
-            {
-                return -1;
-            }
-            for (int i = 0; i < bs.Length - (bd.Length - 1); i++)
-            {
-                for (int k = 0; k < bd.Length; k++) // сравнение известного пакета с проверяемым
-                {
-                    if (bs[i + k] == bd[k])
-                    {
-                        matched = true;
-                    }
-                    else
-                    {
-                        matched = false;
-                        break;
-                    }
-                }
-                if (matched)
-                {
-                    return i;
-                }
-            }
-            return -1;
+            return FindBytes(bs, bd, 0);
         }
 
         /// <summary>
